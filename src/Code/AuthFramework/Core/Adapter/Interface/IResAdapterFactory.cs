@@ -1,0 +1,7 @@
+namespace VALRELIO.Auth.Core.Adapter
+{
+    public interface IResAdapterFactory
+    {
+        IResAdapter GetAdapter(string serializeStr, string scenarios);
+    }
+}

@@ -1,0 +1,9 @@
+namespace VALRELIO.Auth.Core.Adapter
+{
+    public enum SupportType
+    {
+        TreeViewFormatAble,
+        GridViewFormatAble,
+        MetaInfoAble
+    }
+}

@@ -1,0 +1,6 @@
+namespace VALRELIO.Auth.Core.MetaConfig
+{
+    internal delegate object GetParamEventHandle(string value);
+
+    internal delegate void SetMetaInfo(MetaConfigInfo meatainfo);
+}

@@ -1,0 +1,9 @@
+namespace VALRELIO.Auth.Entity
+{
+    public interface IAuthEntity
+    {
+        void Deserialize(string str);
+
+        string Serialize();
+    }
+}

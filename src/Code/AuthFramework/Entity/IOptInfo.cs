@@ -1,0 +1,11 @@
+namespace VALRELIO.Auth.Entity
+{
+    public interface IOptInfo
+    {
+        string ObjectId { get; }
+
+        AuthorizationObjectType ObjectType { get; }
+
+        AuthLabel Label { get; }
+    }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Web.Script.Serialization;
+using VALRELIO.Auth.Core;
+
+
+namespace VALRELIO.Auth.Serialization
+{
+    public class DataViewJsonConverter : JavaScriptConverter
+    {
+        public override IDictionary<string, object> Serialize(object obj, JavaScriptSerializer serializer)
+        {
+            var dv = obj as DataView;
+            return JsonSerializer.ToDictionary(dv.Table);
+        }
+
+        public override object Deserialize(IDictionary<string, object> dictionary, Type type,
+            JavaScriptSerializer serializer)
+        {
+            if (dictionary == null)
+                throw new AuthException("000002$JsonDESerialize_ERROR");
+            var dt = new DataTable();
+            var dataljosnlist = (ArrayList)dictionary["data"];
+            if (dictionary.Count > 0)
+            {
+                foreach (var data in dataljosnlist)
+                {
+                    var dicData = (IDictionary<string, object>)data;
+                    if (dt.Columns.Count == 0)
+                    {
+                        foreach (var key in dicData.Keys)
+                        {
+                            dt.Columns.Add(key, dicData[key].GetType());
+                        }
+                    }                    
+                    var dr = dt.NewRow();
+                    foreach (var key in dicData.Keys)
+                    {
+                        dr[key] = dicData[key];
+                    }
+                    dt.Rows.Add(dr);
+                }
+            }
+            return dt.AsDataView();         
+        }
+        public override IEnumerable<Type> SupportedTypes
+        {
+            get { return new[] { typeof(DataView)}; }
+        }
+    }
+}

@@ -1,0 +1,163 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using VALRELIO.Auth.Core;
+using VALRELIO.Auth.Core.Adapter;
+using VALRELIO.Auth.Core.MetaConfig;
+using VALRELIO.Auth.Entity;
+using VALRELIO.Auth.ViewFormatter;
+using VALRELIO.Runtime.Biz.Query;
+using VALRELIO.Runtime.Biz.Service;
+using VALRELIO.Runtime.DataObject.Entity;
+using VALRELIO.Runtime.DataObject.Enums;
+using VALRELIO.Runtime.DataObject.Extensions;
+
+namespace VALRELIO.Auth.Core.RuntimeService
+{
+	internal abstract partial class ServiceBase
+	{
+		protected const string IDKey = "ID";
+		protected const string NameKey = "Name";
+		private IService _runtimeService;
+		private Type _assemType;
+		protected MeataConfigPropertyInfos _metaConfig;
+
+		protected IService runtimeService
+		{
+			get
+			{
+				if (_runtimeService == null)
+				{
+					try
+					{
+						_runtimeService = ServiceFactory.GetService(_metaConfig.VALRELIOEntityFullName);
+						if (_runtimeService == null)
+							throw new RuntimeServiceException("000002$RUNTIMESERVICE_CAN_NOT_GET_SERVICE");
+					}
+					catch
+					{
+						throw new RuntimeServiceException("000002$RUNTIMESERVICE_CAN_NOT_GET_SERVICE");
+					}
+				}
+				return _runtimeService;
+			}
+		}
+
+		protected ServiceBase(MeataConfigPropertyInfos metaConfig)
+		{
+			_metaConfig = metaConfig;
+			_assemType = runtimeService.GetType();
+		}
+		internal List<IAuthResEntity> GetAuthInfoList(IList entitylist)
+		{
+			var resultlist = new List<IAuthResEntity>();
+			IAuthResEntity resultEntity;
+			foreach (VALRELIOEntity entity in entitylist)
+			{
+				resultEntity = new AuthResEntity();
+				resultEntity.ID = entity.GetEntityKey().Value.ToString();
+				if (!String.IsNullOrEmpty(_metaConfig.MetaCfgInfo.NamePropertyName))
+				{
+					var namevalue = entity.Get(_metaConfig.MetaCfgInfo.NamePropertyName);
+					if (namevalue is MultilingualString)
+						resultEntity.Name = ((MultilingualString)namevalue).Get();
+					else
+						resultEntity.Name = namevalue.ToString();
+				}
+				if (_metaConfig.MetaCfgInfo.ExtPropertyName != null)
+				{
+					var ext = entity.Get(_metaConfig.MetaCfgInfo.ExtPropertyName);
+					if (ext != null)
+					{
+						if (ext is MultilingualString)
+							resultEntity.ExtData = ((MultilingualString)ext).Get();
+						else if (ext is VALRELIOEnum)
+							resultEntity.ExtData = ((VALRELIOEnum)ext).Value;
+						else if (ext is VALRELIOEntity)
+							resultEntity.ExtData = ((VALRELIOEntity)ext).GetEntityKey().Value.ToString();
+
+						else
+							resultEntity.ExtData = ext.ToString();
+					}
+				}
+				resultlist.Add(resultEntity);
+			}
+			return resultlist;
+		}
+		internal T ExcutePage<T>(string methodName, object[] arguments) where T : new()
+		{
+			T result;
+			try
+			{
+
+				result = new T();
+				MethodInfo methodinfo = _assemType.GetMethod(methodName);
+				object invokeresult = methodinfo.Invoke(runtimeService, arguments);
+				if (result is IPagedList)
+				{
+					if (result is AuthResEntityPageInfo)
+						invokeresult = getPageInfo<AuthResEntityPageInfo>((IPagedList)(object)result);
+					else
+						invokeresult = getPageInfo<PageInfo>((IPagedList)(object)result);
+				}
+				else
+				{
+					return default(T);
+				}
+				return (T)invokeresult;
+			}
+			catch
+			{
+				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+			}
+		}
+		internal IList ExcuteList(string methodName, object[] arguments)
+		{
+			try
+			{
+				MethodInfo methodinfo = _assemType.GetMethod(methodName);
+				return getList(methodinfo.Invoke(runtimeService, arguments));
+			}
+			catch
+			{
+				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+			}
+		}
+		private T getPageInfo<T>(IPagedList pageList) where T : PageInfo, new()
+		{
+			T result = new T();
+			//包括两个网格返回值
+			result.pageCount = pageList.PageCount;
+			if (result is AuthResEntityPageInfo)
+			{
+				var resultinfo = result as AuthResEntityPageInfo;
+				resultinfo.EntityList = GetAuthInfoList(pageList.Entities);
+			}
+			else
+				result.data = pageList.Entities;
+			result.pageIndex = pageList.PageIndex;
+
+			return result;
+		}
+		private static IList getList(object objs)
+		{
+			if (objs is IList)
+				return (IList)objs;
+			else
+				throw new AuthAdapterException("000006$ADAPTER_ADAPTER_QUERY_DATA_ERROR");
+		}
+		internal List<AuthResEntity> GetAuthResList(IList entitylist, string mapExpr)
+		{
+			List<AuthResEntity> resultList = new List<AuthResEntity>();
+			AuthResEntity result;
+			foreach (var entity in entitylist)
+			{
+				result = EntityMapper.GetEntity<AuthResEntity>(entity, mapExpr);
+				resultList.Add(result);
+			}
+			return resultList;
+		}
+	}
+
+}
