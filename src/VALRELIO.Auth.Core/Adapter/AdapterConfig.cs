@@ -7,7 +7,6 @@ using System.Xml;
 using VALRELIO.Runtime.Common.Logging;
 using VALRELIO.Runtime.Common.Cache;
 using System.Configuration;
-using VALRELIO.Auth.Core.Exceptions;
 namespace VALRELIO.Auth.Core.Adapter
 {
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]

@@ -6,7 +6,6 @@ using VALRELIO.Runtime.Common;
 using VALRELIO.Auth.Entity;
 using System.Collections;
 using VALRELIO.Auth.Serialization;
-using VALRELIO.Auth.Core.Exceptions;
 using VALRELIO.Auth.Core.MetaConfig;
 using VALRELIO.Auth.ViewFormatter;
 using VALRELIO.Auth.Core.RuntimeService;
@@ -207,7 +206,7 @@ namespace VALRELIO.Auth.Core.Adapter
             _metaConfig = MetaConfigContainer.GetMeataConfigPropertyInfos(scenarios, entityTypeName, null);
 
             logger.WriteTraceLog(LogLevel.Trace,"获取gridService");
-            Type type = _metaConfig.EntityType;
+            var type = _metaConfig.EntityType;
 
         }
 

@@ -154,7 +154,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
                 gtpinfo = new VALRELIOEntityKeyPropertyInfo(infos);
             }
             gtpinfo.Name = info.Name;
-            gtpinfo.PropertyInfoType = info.DataType.BasicType;
+            gtpinfo.PropertyInfoType = (VALRELIOEntityPropertyInfoType)info.DataType.BasicType;
             gtpinfo.PropertyInfoFullName = info.DataType.FullTypeName;
             gtpinfo.DisplayName = string.IsNullOrEmpty(info.Alias.ToString().Trim()) ? info.Name : info.Alias.ToString();
 

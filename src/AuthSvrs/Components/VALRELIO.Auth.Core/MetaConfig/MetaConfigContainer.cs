@@ -13,7 +13,6 @@ namespace VALRELIO.Auth.Core.MetaConfig
     using VALRELIO.Runtime.Metadata.Model;
     using VALRELIO.Runtime.DataObject;
     using VALRELIO.Auth.ViewFormatter;
-    using VALRELIO.Runtime.Common.Configuration;
 
     #endregion
 
@@ -153,7 +152,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
         {
             if (metaEngine == null)
             {
-                metaEngine = DataObject.MetadataHelper.GetEngine();
+                metaEngine = MetadataHelper.GetEngine();
             }
 
             IPersistentEntityInfo ginfo = metaEngine.TryGetObject<IPersistentEntityInfo>(valrelioTypeFullName);
@@ -248,7 +247,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
 
             if (metaEngine == null)
             {
-                metaEngine = DataObject.MetadataHelper.GetEngine();
+                metaEngine = MetadataHelper.GetEngine();
             }
 
             IRootMetadataObject metaObj = metaEngine.TryGetObject(valrelioTypeFullName);
@@ -388,7 +387,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
 
             if (metaEngine == null)
             {
-                metaEngine = DataObject.MetadataHelper.GetEngine();
+                metaEngine = MetadataHelper.GetEngine();
             }
             IPersistentEntityInfo ginfo = metaEngine.TryGetObject<IPersistentEntityInfo>(valrelioTypeFullName);
 

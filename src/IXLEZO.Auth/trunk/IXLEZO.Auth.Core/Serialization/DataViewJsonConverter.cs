@@ -44,7 +44,7 @@ namespace VALRELIO.Auth.Serialization
                     dt.Rows.Add(dr);
                 }
             }
-            return dt.AsDataView();         
+            return new DataView(dt);         
         }
         public override IEnumerable<Type> SupportedTypes
         {

@@ -85,6 +85,28 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			return resultlist;
 		}
+		internal IList Excute(IMethodInfo methodInfo, Criteria criteria)
+		{
+			if (methodInfo == null)
+			{
+				return getList(runtimeService.Query(criteria));
+			}
+			return ExcuteList(methodInfo.MethodName, getArguments(methodInfo, criteria));
+		}
+		internal T ExcutePage<T>(IMethodInfo methodInfo, Criteria criteria, int pageSize, int pageIndex) where T : PageInfo, new()
+		{
+			if (methodInfo == null)
+			{
+				return getPageInfo<T>(runtimeService.QueryPage(criteria, pageSize, pageIndex));
+			}
+			return ExcutePage<T>(methodInfo.MethodName, getArguments(methodInfo, criteria, pageSize, pageIndex));
+		}
+		private static object[] getArguments(IMethodInfo methodInfo, params object[] arguments)
+		{
+			var result = new List<object>(methodInfo.Arguments);
+			result.AddRange(arguments);
+			return result.ToArray();
+		}
 		internal T ExcutePage<T>(string methodName, object[] arguments) where T : new()
 		{
 			T result;

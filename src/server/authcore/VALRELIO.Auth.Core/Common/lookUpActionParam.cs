@@ -1,5 +1,4 @@
 using VALRELIO.Auth.Entity;
-using VALRELIO.Runtime.WebUI.ActionModel;
 
 namespace VALRELIO.Auth.Common
 {

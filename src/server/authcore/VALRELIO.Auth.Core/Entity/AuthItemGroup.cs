@@ -88,6 +88,16 @@ namespace VALRELIO.Auth.Entity
             }
         }
 
+        public override string Serialize()
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public override void Deserialize(string str)
+        {
+            throw new System.NotSupportedException();
+        }
+
         #endregion
 
 

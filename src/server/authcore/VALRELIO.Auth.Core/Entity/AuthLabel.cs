@@ -106,6 +106,16 @@ namespace VALRELIO.Auth.Entity
             }
         }
 
+        public override string Serialize()
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public override void Deserialize(string str)
+        {
+            throw new System.NotSupportedException();
+        }
+
         #endregion IAuthLabel 成员
     }
 }

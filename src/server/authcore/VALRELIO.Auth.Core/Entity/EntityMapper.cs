@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Data;
 using System.Reflection;
-using VALRELIO.Auth.Common.Entity;
 using VALRELIO.Auth.Core.Adapter;
 using VALRELIO.Runtime.DataObject.Entity;
 using VALRELIO.Runtime.DataObject.Extensions;

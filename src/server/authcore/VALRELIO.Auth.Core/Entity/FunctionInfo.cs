@@ -210,6 +210,16 @@ namespace VALRELIO.Auth.Entity
             }
         }
 
+        public override string Serialize()
+        {
+            throw new System.NotSupportedException();
+        }
+
+        public override void Deserialize(string str)
+        {
+            throw new System.NotSupportedException();
+        }
+
         protected override string runtimeEntityAssemblyName
         {
             get { return "VALRELIO.Auth.Biz"; }

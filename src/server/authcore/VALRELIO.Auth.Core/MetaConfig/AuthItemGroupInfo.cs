@@ -1,13 +1,8 @@
 using VALRELIO.Runtime.DataObject.Entity;
-using VALRELIO.Runtime.Common.Serialization.Json;
 using System.Collections.Generic;
 using System.Linq;
-using VALRELIO.Auth.Common.MutilLanguage;
 using VALRELIO.Runtime.Common;
-using VALRELIO.Runtime.Common.Serialization.ExConverts;
 using VALRELIO.Runtime.Metadata;
-using VALRELIO.Runtime.Metadata.Model.DataObject.Database;
-using VALRELIO.Runtime.Metadata.Model.Metaconfig.BizForm;
 using VALRELIO.Auth.Entity;
 using VALRELIO.Runtime.Metadata.Model.BizComponent;
 using VALRELIO.Runtime.Metadata.Model;

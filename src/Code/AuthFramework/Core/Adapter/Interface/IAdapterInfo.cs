@@ -1,0 +1,6 @@
+namespace VALRELIO.Auth.Core.Adapter
+{
+    public interface IAdapterInfo
+    {
+    }
+}
