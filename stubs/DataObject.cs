@@ -19,13 +19,15 @@ namespace VALRELIO.Runtime.DataObject.Entity
     /// <summary>Base of the business entity classes; each is marked with the full name of its metadata.</summary>
     public abstract class VALRELIOEntity
     {
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, Type[]> businessTypes = new System.Collections.Concurrent.ConcurrentDictionary<string, Type[]>();
+
         internal static IEnumerable<Type> BusinessTypes(string metadataName)
         {
-            return AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
+            return businessTypes.GetOrAdd(metadataName, name => AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).SelectMany(a =>
             {
                 try { return a.GetTypes(); }
                 catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
-            }).Where(t => !t.IsAbstract && ((BusinessAttribute)Attribute.GetCustomAttribute(t, typeof(BusinessAttribute), false) ?? new BusinessAttribute(null)).MetadataName == metadataName);
+            }).Where(t => !t.IsAbstract && ((BusinessAttribute)Attribute.GetCustomAttribute(t, typeof(BusinessAttribute), false) ?? new BusinessAttribute(null)).MetadataName == name).ToArray());
         }
     }
 

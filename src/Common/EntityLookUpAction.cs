@@ -182,6 +182,7 @@ namespace VALRELIO.Auth.Common {
 
         internal static IList<IAuthResEntity> getAdapterAuthGridData (IEntityAdapter adapter, IList<IAuthResEntity> objlist) {
             VALRELIOEntityPropertyInfo extDataProp = (VALRELIOEntityPropertyInfo) adapter.GetMetaInfoList () [adapter.GetAuthMetaData ().ExtDataPropertyName];
+            if (extDataProp == null) return objlist;
             Dictionary<string, string> nameItemDict = new Dictionary<string, string> ();
             bool isEntityExt = false;
             if (extDataProp.PropertyInfoType == VALRELIOEntityPropertyInfoType.Entity || extDataProp.PropertyInfoType == VALRELIOEntityPropertyInfoType.EasyEntity) {

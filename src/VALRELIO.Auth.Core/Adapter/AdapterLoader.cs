@@ -23,7 +23,7 @@ namespace VALRELIO.Auth.Core.Adapter
                     Assembly assembly = Assembly.LoadFrom(info.LibPath);
                     foreach (Type type in assembly.GetTypes())
                     {
-                        if (type.GetInterface("VALRELIO.Auth.Core.Adapter.IResAdapterFactory", true) != null)
+                        if (type.IsClass && type.GetInterface("VALRELIO.Auth.Core.Adapter.IResAdapterFactory", true) != null)
                         {
                             AdapterFactoryAttribute attr = (AdapterFactoryAttribute)Attribute.GetCustomAttribute(type,
                                                                            typeof(AdapterFactoryAttribute));

@@ -402,43 +402,43 @@ namespace VALRELIO.Auth.Core.MetaConfig
                     switch (tempkey.ToLower())//此处要求统一
                     {
                         case "isgetrootmethod":
-                            SetMetaInfo metafirst2 = delegate(MetaConfigInfo meatainfo) { meatainfo.TreeMethodConfigInfo.RootMethodConfig.MethodName = item.Name; };
+                            SetMetaInfo metafirst2 = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.RootMethodConfig = meatainfo.TreeMethodConfigInfo.RootMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
                             getPropertyExtData(data, metafirst2, extdatadir);
                             break;
                         case "rootinitparams":
-                            SetMetaInfo metafirst1 = delegate(MetaConfigInfo meatainfo) { meatainfo.TreeMethodConfigInfo.RootMethodConfig.MethodParams = data.Value; };
+                            SetMetaInfo metafirst1 = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.RootMethodConfig = meatainfo.TreeMethodConfigInfo.RootMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
                             getOperationExtData(data, metafirst1, extdatadir);
                             break;
                         case "ischildmethod":
-                            SetMetaInfo metafirst4 = delegate(MetaConfigInfo meatainfo) { meatainfo.TreeMethodConfigInfo.ChildMethodConfig.MethodName = item.Name; };
+                            SetMetaInfo metafirst4 = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.ChildMethodConfig = meatainfo.TreeMethodConfigInfo.ChildMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
                             getPropertyExtData(data, metafirst4, extdatadir);
                             break;
                         case "childmethodinitparams":
-                            SetMetaInfo metafirst3 = delegate(MetaConfigInfo meatainfo) { meatainfo.TreeMethodConfigInfo.ChildMethodConfig.MethodParams = data.Value; };
+                            SetMetaInfo metafirst3 = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.ChildMethodConfig = meatainfo.TreeMethodConfigInfo.ChildMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
                             getOperationExtData(data, metafirst3, extdatadir);
                             break;
                         case "isgridmethod":
-                            SetMetaInfo metafirst6 = delegate(MetaConfigInfo meatainfo) { meatainfo.GridMethodConfigInfo.GetListMethodConfig.MethodName = item.Name; };
+                            SetMetaInfo metafirst6 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.GetListMethodConfig = meatainfo.GridMethodConfigInfo.GetListMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
                             getPropertyExtData(data, metafirst6, extdatadir);
                             break;
                         case "girdinitparams":
-                            SetMetaInfo metafirst5 = delegate(MetaConfigInfo meatainfo) { meatainfo.GridMethodConfigInfo.GetListMethodConfig.MethodParams = data.Value; };
+                            SetMetaInfo metafirst5 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.GetListMethodConfig = meatainfo.GridMethodConfigInfo.GetListMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
                             getOperationExtData(data, metafirst5, extdatadir);
                             break;
                         case "isquerymethod":
-                            SetMetaInfo metafirst8 = delegate(MetaConfigInfo meatainfo) { meatainfo.GridMethodConfigInfo.QueryListMethodConfig.MethodName = item.Name; };
+                            SetMetaInfo metafirst8 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.QueryListMethodConfig = meatainfo.GridMethodConfigInfo.QueryListMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
                             getPropertyExtData(data, metafirst8, extdatadir);
                             break;
                         case "querymethodinitparams":
-                            SetMetaInfo metafirst7 = delegate(MetaConfigInfo meatainfo) { meatainfo.GridMethodConfigInfo.QueryListMethodConfig.MethodParams = data.Value; };
+                            SetMetaInfo metafirst7 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.QueryListMethodConfig = meatainfo.GridMethodConfigInfo.QueryListMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
                             getOperationExtData(data, metafirst7, extdatadir);
                             break;
                         case "isgetpagemethod":
-                            SetMetaInfo metafirst10 = delegate(MetaConfigInfo meatainfo) { meatainfo.GridMethodConfigInfo.PageListMethodConfig.MethodName = item.Name; };
+                            SetMetaInfo metafirst10 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.PageListMethodConfig = meatainfo.GridMethodConfigInfo.PageListMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
                             getPropertyExtData(data, metafirst10, extdatadir);
                             break;
                         case "pagemethodinitparams":
-                            SetMetaInfo metafirst9 = delegate(MetaConfigInfo meatainfo) { meatainfo.GridMethodConfigInfo.PageListMethodConfig.MethodParams = data.Value; };
+                            SetMetaInfo metafirst9 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.PageListMethodConfig = meatainfo.GridMethodConfigInfo.PageListMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
                             getOperationExtData(data, metafirst9, extdatadir);
                             break;
                     }

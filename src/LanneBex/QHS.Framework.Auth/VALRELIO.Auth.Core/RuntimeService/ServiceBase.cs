@@ -116,12 +116,12 @@ namespace VALRELIO.Auth.Core.RuntimeService
 				result = new T();
 				MethodInfo methodinfo = _assemType.GetMethod(methodName);
 				object invokeresult = methodinfo.Invoke(runtimeService, arguments);
-				if (result is IPagedList)
+				if (invokeresult is IPagedList)
 				{
 					if (result is AuthResEntityPageInfo)
-						invokeresult = getPageInfo<AuthResEntityPageInfo>((IPagedList)(object)result);
+						invokeresult = getPageInfo<AuthResEntityPageInfo>((IPagedList)invokeresult);
 					else
-						invokeresult = getPageInfo<PageInfo>((IPagedList)(object)result);
+						invokeresult = getPageInfo<PageInfo>((IPagedList)invokeresult);
 				}
 				else
 				{
