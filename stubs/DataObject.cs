@@ -134,13 +134,10 @@ namespace VALRELIO.Runtime.DataObject.Enums
 {
     public class VALRELIOEnum
     {
-        internal VALRELIOEnum(string enumFullName, string value)
+        internal VALRELIOEnum(string value)
         {
-            EnumFullName = enumFullName;
             Value = value;
         }
-
-        public string EnumFullName { get; private set; }
 
         public string Value { get; private set; }
 
@@ -154,7 +151,7 @@ namespace VALRELIO.Runtime.DataObject.Enums
     {
         public static VALRELIOEnum ValueOf(string enumFullName, string value)
         {
-            return new VALRELIOEnum(enumFullName, value);
+            return new VALRELIOEnum(value);
         }
     }
 }

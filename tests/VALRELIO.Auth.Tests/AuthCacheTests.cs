@@ -4,6 +4,7 @@ using VALRELIO.Auth.Core.Cache;
 using VALRELIO.Auth.Entity;
 using VALRELIO.Org.DataService.Entities;
 using VALRELIO.Runtime.DataService;
+using VALRELIO.Runtime.Metadata.Engine.DynamicBizComponent;
 using VALRELIO.Services.Identification;
 using Xunit;
 
@@ -65,6 +66,11 @@ namespace VALRELIO.Auth.Tests
             Assert.Null(AuthCache.getFunctionInfo(Form + ".Edit"));
             AuthCache.ClearCache(AuthCacheType.FunctionCache);
             Assert.Equal(13L, AuthCache.getFunctionInfo(Form + ".Edit").FunctionID);
+
+            AuthCache.ClearCache(AuthCacheType.FunctionCache);
+            DynamicBizComponentManager.Publish(null);
+            Execute("valrelio_org", "INSERT INTO T_AUTH_FUNCTIONS VALUES (14, '审核', '" + Form + ".Audit', NULL, 16, '" + Form + "', NULL, NULL, 1);");
+            Assert.Null(AuthCache.getFunctionInfo(Form + ".Audit"));
 
             CreateDatabase("valrelio_org_copy", "auth-test-copy.db");
             Execute("valrelio_org_copy", "DELETE FROM T_AUTH_FUNCTIONS WHERE F_FUNCTION_ID = 10;");
