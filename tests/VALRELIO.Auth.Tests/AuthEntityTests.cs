@@ -30,6 +30,7 @@ namespace VALRELIO.Auth.Tests
             FnGroup fnGroup = (FnGroup)group.GetRuntimeEntity(typeof(FnGroup).Assembly);
             Assert.Equal(12L, fnGroup.Id);
             Assert.Equal("基本", fnGroup.Name);
+            Assert.Equal("员工", fnGroup.Resource.Name);
         }
 
         [Fact]

@@ -54,7 +54,7 @@ namespace VALRELIO.Auth.Entity
                     return this.GroupType;
                 case "isselectable":
                     return this.IsSelectAble;
-                case "dataitemid":
+                case "dataitem":
                     return this.DataItem;
                 default:
                     return null;
