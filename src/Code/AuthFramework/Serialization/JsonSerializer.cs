@@ -24,9 +24,10 @@ namespace VALRELIO.Auth.Serialization
                 {
                     convertAble = ((DirectResponse)obj).Data as IJavaScriptConvertAble;
                 }
-                if (convertAble != null && convertAble.GetJavaScriptConverter() != null)
+                List<JavaScriptConverter> converters = convertAble == null ? null : convertAble.GetJavaScriptConverter();
+                if (converters != null)
                 {
-                    serializer.RegisterConverters(convertAble.GetJavaScriptConverter());
+                    serializer.RegisterConverters(converters);
                 }
                 return serializer.Serialize(obj);
             }
