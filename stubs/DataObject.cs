@@ -277,22 +277,24 @@ namespace VALRELIO.Runtime.Biz.Service
 
         private static List<VALRELIOEntity> Rows(string entityFullName)
         {
-            return MetadataHelper.Engine.Rows.Where(r => (string)r.Attribute("Entity") == entityFullName).Select(r => Create(entityFullName, r)).ToList();
+            Type type = VALRELIOEntity.BusinessTypes(entityFullName).First(t => typeof(VALRELIOEntity).IsAssignableFrom(t));
+            IPropertyInfo[] properties = MetadataHelper.GetEngine().TryGetObject<IEntityInfo>(entityFullName).GetAllProperties();
+            Dictionary<string, List<VALRELIOEntity>> linked = new Dictionary<string, List<VALRELIOEntity>>();
+            return MetadataHelper.Engine.Rows.Where(r => (string)r.Attribute("Entity") == entityFullName).Select(r => Create(type, properties, linked, r)).ToList();
         }
 
-        private static VALRELIOEntity Create(string entityFullName, XElement row)
+        /// <summary>One row as an entity; linked is filled with the rows of each linked entity the first time one is needed.</summary>
+        private static VALRELIOEntity Create(Type type, IPropertyInfo[] properties, Dictionary<string, List<VALRELIOEntity>> linked, XElement row)
         {
-            Type type = VALRELIOEntity.BusinessTypes(entityFullName).First(t => typeof(VALRELIOEntity).IsAssignableFrom(t));
             VALRELIOEntity entity = (VALRELIOEntity)Activator.CreateInstance(type);
-            foreach (IPropertyInfo property in MetadataHelper.GetEngine().TryGetObject<IEntityInfo>(entityFullName).GetAllProperties())
+            foreach (IPropertyInfo property in properties)
             {
                 System.Reflection.PropertyInfo clrProperty = type.GetProperty(property.Name);
                 string raw = (string)row.Attribute(property.Name);
                 object value;
                 if (clrProperty.PropertyType == typeof(MultilingualString))
                 {
-                    value = new MultilingualString(row.Attributes().Where(a => a.Name.LocalName.StartsWith(property.Name + "."))
-                        .Select(a => new KeyValuePair<string, string>(a.Name.LocalName.Substring(property.Name.Length + 1), a.Value)));
+                    value = new MultilingualString(MultilingualField.Texts(row, property.Name));
                 }
                 else if (raw == null)
                 {
@@ -304,7 +306,12 @@ namespace VALRELIO.Runtime.Biz.Service
                 }
                 else if (property.DataType.BasicType == BasicDataType.Entity)
                 {
-                    value = Rows(property.DataType.FullTypeName).FirstOrDefault(e => raw.Equals(e.GetEntityKey().Value.ToString()));
+                    List<VALRELIOEntity> targets;
+                    if (!linked.TryGetValue(property.Name, out targets))
+                    {
+                        linked[property.Name] = targets = Rows(property.DataType.FullTypeName);
+                    }
+                    value = targets.FirstOrDefault(e => raw.Equals(e.GetEntityKey().Value.ToString()));
                 }
                 else
                 {

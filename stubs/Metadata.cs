@@ -48,15 +48,27 @@ namespace VALRELIO.Runtime.Metadata.Model
 
         internal MultilingualField(XElement element)
         {
-            foreach (XAttribute attr in element.Attributes().Where(a => a.Name.LocalName.StartsWith("Alias.")))
+            foreach (KeyValuePair<string, string> text in Texts(element, "Alias"))
             {
-                texts.Add(new KeyValuePair<CultureInfo, string>(new CultureInfo(attr.Name.LocalName.Substring(6)), attr.Value));
+                texts.Add(new KeyValuePair<CultureInfo, string>(new CultureInfo(text.Key), text.Value));
             }
+        }
+
+        /// <summary>The texts per culture name of the attributes named "prefix.culture", such as Alias.zh-CN.</summary>
+        internal static IEnumerable<KeyValuePair<string, string>> Texts(XElement element, string prefix)
+        {
+            return element.Attributes().Where(a => a.Name.LocalName.StartsWith(prefix + "."))
+                .Select(a => new KeyValuePair<string, string>(a.Name.LocalName.Substring(prefix.Length + 1), a.Value));
+        }
+
+        internal string Get(string cultureName)
+        {
+            return texts.Where(t => t.Key.Name == cultureName).Select(t => t.Value).FirstOrDefault();
         }
 
         public override string ToString()
         {
-            return texts.Where(t => t.Key.Name == CurrentCulture.Name).Select(t => t.Value).FirstOrDefault() ?? "";
+            return Get(CurrentCulture.Name) ?? "";
         }
 
         public IEnumerator<KeyValuePair<CultureInfo, string>> GetEnumerator()
@@ -519,7 +531,7 @@ namespace VALRELIO.Runtime.Biz.Scripts
 
         public ScriptFunctionText this[string cultureName]
         {
-            get { return new ScriptFunctionText { Value = texts.Where(t => t.Key.Name == cultureName).Select(t => t.Value).FirstOrDefault() }; }
+            get { return new ScriptFunctionText { Value = texts.Get(cultureName) }; }
         }
     }
 
