@@ -209,7 +209,7 @@ namespace VALRELIO.Auth.Common {
             }
             if (isEntityExt) {
                 foreach (IAuthResEntity currentEntity in objlist) {
-                    currentEntity.ExtData = nameItemDict.ContainsKey (currentEntity.ExtData) ? nameItemDict[currentEntity.ExtData] : "";
+                    currentEntity.ExtData = currentEntity.ExtData != null && nameItemDict.ContainsKey (currentEntity.ExtData) ? nameItemDict[currentEntity.ExtData] : "";
                 }
             }
             return objlist;

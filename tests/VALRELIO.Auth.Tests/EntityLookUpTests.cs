@@ -18,6 +18,7 @@ namespace VALRELIO.Auth.Tests
         private const string Employee = "VALRELIO.Sample.Employee";
         private const string Dept = "VALRELIO.Sample.Dept";
         private const string Kind = "VALRELIO.Sample.EmployeeKind";
+        private const string Person = "VALRELIO.Sample.Person";
 
         private readonly EntityLookUpAction action = new EntityLookUpAction();
 
@@ -74,6 +75,7 @@ namespace VALRELIO.Auth.Tests
             Assert.True(action.GetPropertyInfo(Entity(Dept)).TreeAble);
             Assert.Equal(new[] { "ID", "Name", "Code", "Kind" }, Names(action.GetGridMetaDataInfo(Entity(Employee, "@data"))));
             Assert.Equal(new[] { "ID", "Name", "Code", "Kind", "Dept", "Remark" }, Names(action.GetPropertyInfo(Entity(Employee, "audit"))));
+            Assert.Equal(new[] { "ID" }, Names(action.GetPropertyInfo(Entity(Person, "brief"))));
             Assert.Equal(5, action.GetEntityMetaQueryListByFullName(Entity(Employee, "other"), "").Length);
             Assert.Equal(new[] { "Name", "ID" }, Names(action.GetChildPropertyInfo(Entity(Employee), Dept)));
 
@@ -112,6 +114,7 @@ namespace VALRELIO.Auth.Tests
 
             AuthResEntity[] children = action.GetResEntityChildDataByFullName(Entity(Dept), Dept, roots[0].ParentID, 1);
             Assert.Equal(new[] { "D2", "D3" }, children.Select(r => r.ID).ToArray());
+            Assert.Equal(new[] { "D2", "D3", "D5" }, action.GetResEntityChildDataByFullName(Entity(Dept), Dept, "01", 2).Select(r => r.ID).ToArray());
             Assert.Empty(action.GetResEntityChildDataByScenarios(Entity(Dept), "02", Dept, 1));
             InCulture("en-US", () => Assert.Equal(new[] { "Sales", "Research" },
                 action.GetResEntityChildDataByScenarios(Entity(Dept), "01", Dept, 1).Select(r => r.Name).ToArray()));
@@ -126,7 +129,7 @@ namespace VALRELIO.Auth.Tests
             Assert.Equal(3, kinds.Count);
 
             List<string[]> depts = action.GetClassQueryListByScenarios(Entity(Dept));
-            Assert.Equal(new[] { "D1", "D2", "D3", "D4" }, Ids(depts));
+            Assert.Equal(new[] { "D1", "D2", "D3", "D4", "D5" }, Ids(depts));
             Assert.Equal("研发部", depts[2][1]);
         }
 
@@ -143,7 +146,7 @@ namespace VALRELIO.Auth.Tests
         public void CriteriaRules()
         {
             Func<string, string, string[]> query = (category, filter) => Ids(action.GetResEntityQueryListByFullName(Entity(Employee), category, filter));
-            Assert.Equal(5, query("", "").Length);
+            Assert.Equal(6, query("", "").Length);
             Assert.Equal(new[] { "E3" }, query("", "C02"));
             Assert.Equal(new[] { "E2", "E3" }, query("", "D3"));
             Assert.Equal(new[] { "E1", "E5" }, query("1", "Zhang"));
@@ -157,7 +160,7 @@ namespace VALRELIO.Auth.Tests
         public void AuthGridShowsExtDataByItsDisplayName()
         {
             IList<IAuthResEntity> all = action.GetAuthResEntityInfoList(Entity(Employee));
-            Assert.Equal(new[] { "正式", "临时", "正式", "实习", "正式" }, all.Select(e => e.ExtData).ToArray());
+            Assert.Equal(new[] { "正式", "临时", "正式", "实习", "正式", "" }, all.Select(e => e.ExtData).ToArray());
             Assert.Equal("Zhang San", all[0].Name);
 
             IAuthResEntity temp = action.GetAuthResEntityQueryInfoList(Entity(Employee), "2", "").Single();
@@ -174,7 +177,9 @@ namespace VALRELIO.Auth.Tests
             PageSeInfo page = action.GetResEntityPageQueryListByFullName(Entity(Employee), "", "", 1);
             Assert.Equal("1", page.pageIndex);
             Assert.Equal("1", page.pageCount);
-            Assert.Equal(new[] { "E2", "E3", "E1", "E5", "E4" }, Ids(page.data.Cast<string[]>()));
+            Assert.Equal(new[] { "E2", "E3", "E1", "E5", "E4", "E6" }, Ids(page.data.Cast<string[]>()));
+            PageSeInfo byName = action.GetResEntityPageQueryListByScenarios(Entity(Employee, "audit"), "", "", 1);
+            Assert.Equal(new[] { "E2", "E6", "E3", "E1", "E5", "E4" }, Ids(byName.data.Cast<string[]>()));
             Assert.Empty(action.GetResEntityPageQueryListByScenarios(Entity(Employee), "", "", 2).data);
 
             AuthPageSeInfo authPage = action.GetAuthResEntityPageQueryList(Entity(Employee), "1", "", 1);
@@ -189,6 +194,8 @@ namespace VALRELIO.Auth.Tests
             Assert.Equal(new[] { "expr:CurrentUser", "当前用户", "sfchild" }, new[] { function.ID, function.Name, function.Type });
             InCulture("en-US", () => Assert.Equal("CurrentUser", action.GetAdapterScriptFunctionsList(Entity(Employee)).Single().Name));
             Assert.Empty(action.GetAdapterScriptFunctionsList(Entity(Dept)));
+            Assert.True(ResourceAdapterFactory.GetAdapter("EntityAdapter", "{\"TypeName\":\"" + Employee + "\"}", null).SupportFunctionLoader);
+            Assert.False(ResourceAdapterFactory.GetAdapter("EntityAdapter", "{\"TypeName\":\"" + Dept + "\"}", null).SupportFunctionLoader);
             Assert.Equal("CurrentUser()", ResourceAdapterFactory.GetAdapter("EntityAdapter", "{\"TypeName\":\"" + Employee + "\"}", null).GetScriptFunctionFormatString(null, "CurrentUser"));
         }
 
@@ -202,7 +209,7 @@ namespace VALRELIO.Auth.Tests
             Assert.Equal("Kind", action.GetAuthMetaData(employees).ExtDataPropertyName);
             Assert.Equal(new[] { "D1", "D4" }, action.GetResourceRootList(depts).Select(r => r.ID).ToArray());
             Assert.Equal(new[] { "D2", "D3" }, action.GetResourceChildList(depts, "01", Dept, 1).Select(r => r.ID).ToArray());
-            Assert.Equal(5, action.GetResourceList(employees).Count);
+            Assert.Equal(6, action.GetResourceList(employees).Count);
             Assert.Equal("临时", action.GetAuthResEntityList(employees)[1].ExtData);
             Assert.Equal(new[] { "E1", "E5" }, Ids(action.QueryResourceList(employees, "", "Zhang").Cast<string[]>()));
             Assert.Equal("E2", action.QueryAuthResList(employees, "2", "").Single().ID);
@@ -231,6 +238,7 @@ namespace VALRELIO.Auth.Tests
             Assert.Equal("FullCode", fullCode.Name);
             Assert.Equal(VALRELIOEntityPropertyInfoType.String, fullCode.PropertyInfoType);
             Assert.Equal(Dept, MetaConfigContainer.GetEntityPropertyInfo(null, Employee, "Dept", null).PropertyInfoFullName);
+            Assert.Equal("Code", MetaConfigContainer.GetEntityPropertyInfo(null, Employee, Employee + ".Code", null).Name);
         }
     }
 }

@@ -419,9 +419,9 @@ namespace VALRELIO.Auth.Core.Adapter
         {
             get
             {
-                if (_scriptFunctions == null)
+                if (scriptFunctions == null)
                     return false;
-                return _scriptFunctions.Count > 0;
+                return scriptFunctions.Count > 0;
             }
         }
         #endregion

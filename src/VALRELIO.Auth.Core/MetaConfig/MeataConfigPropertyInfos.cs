@@ -106,7 +106,8 @@ namespace VALRELIO.Auth.Core.MetaConfig
 
             var objectInfo = metaEngine.TryGetObject(valrelioTypeFullName);
 
-            string alia = metaEngine.TryGetObject<IPersistentEntityInfo>(valrelioTypeFullName).Alias.ToString();
+            var persistentInfo = metaEngine.TryGetObject<IPersistentEntityInfo>(valrelioTypeFullName);
+            string alia = persistentInfo == null ? null : persistentInfo.Alias.ToString();
 
             infos.DisplayName = string.IsNullOrEmpty(alia) ? valrelioTypeFullName : alia;
             infos.Name = valrelioTypeFullName;

@@ -120,7 +120,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
             GetMeataConfigPropertyInfos(scenarios, valrelioTypeFullName, metaEngine);
             if (paraths.Length == 1)
             {
-                return (VALRELIOEntityPropertyInfo)GetEntityPropertyInfos(metaEngine, valrelioTypeFullName)[path];
+                return (VALRELIOEntityPropertyInfo)GetEntityPropertyInfos(metaEngine, valrelioTypeFullName)[paraths[0]];
             }
             VALRELIOEntityPropertyInfoCollection entinfos = GetEntityPropertyInfos(metaEngine, valrelioTypeFullName);
             string tempstr = paraths[0];
@@ -267,8 +267,10 @@ namespace VALRELIO.Auth.Core.MetaConfig
                     Dictionary<string, MetaConfigInfo> dict = GetOperationsMetaExtdatas(valrelioTypeFullName,meatinfo, metaEngine);
                     foreach (IPropertyInfo pinfo in property)
                     {
-                        meatinfo = getSysinitConfigInfo(pinfo, dict[InitExtDataValueStr]);
-                        dict[InitExtDataValueStr] = meatinfo;
+                        foreach (MetaConfigInfo cfginfo in dict.Values)
+                        {
+                            getSysinitConfigInfo(pinfo, cfginfo);
+                        }
                         GetMetaPropertyExtDatas(pinfo, dict);
                         foreach (string strkey in dict.Keys)
                         {
@@ -390,6 +392,8 @@ namespace VALRELIO.Auth.Core.MetaConfig
                 metaEngine = MetadataHelper.GetEngine();
             }
             IPersistentEntityInfo ginfo = metaEngine.TryGetObject<IPersistentEntityInfo>(valrelioTypeFullName);
+            if (ginfo == null)
+                return extdatadir;
 
 
             foreach (IOperationInfo item in ginfo.Operations)
@@ -543,15 +547,15 @@ namespace VALRELIO.Auth.Core.MetaConfig
                     if (!metacfgdict.ContainsKey(strexport.ToLower()))
                     {
                         MetaConfigInfo tempi = new MetaConfigInfo();
-                        tempi = metacfgdict[InitExtDataValueStr];
+                        tempi = metacfgdict[InitExtDataValueStr].Copy();
                         metaevent(tempi);
-                        metacfgdict.Add(value, tempi);
+                        metacfgdict.Add(strexport.ToLower(), tempi);
                     }
                     else
                     {
-                        MetaConfigInfo oldMeataConfigInfo = metacfgdict[value];
+                        MetaConfigInfo oldMeataConfigInfo = metacfgdict[strexport.ToLower()];
                         metaevent(oldMeataConfigInfo);
-                        metacfgdict[value] = oldMeataConfigInfo;
+                        metacfgdict[strexport.ToLower()] = oldMeataConfigInfo;
                     }
                 }
             }

@@ -63,7 +63,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			else
 			{
 				
-				resultlist = ((ITreeService)runtimeService).QueryNodeByFilter(fullCode,1, null);
+				resultlist = ((ITreeService)runtimeService).QueryNodeByFilter(fullCode,level, null);
 			}
 			return resultlist;
 			}
