@@ -66,10 +66,17 @@ namespace VALRELIO.Auth.Tests
             Assert.Null(AuthCache.getFunctionInfo(Form + ".Edit"));
             AuthCache.ClearCache(AuthCacheType.FunctionCache);
             Assert.Equal(13L, AuthCache.getFunctionInfo(Form + ".Edit").FunctionID);
+            Assert.Equal(Form + ".Edit", AuthCache.getFunctionInfoById("13").FullCode);
+            Assert.Equal(3, AuthCache.getFunctioninfoByModuleCode(Form).Length);
 
             AuthCache.ClearCache(AuthCacheType.FunctionCache);
             DynamicBizComponentManager.Publish(null);
             Execute("valrelio_org", "INSERT INTO T_AUTH_FUNCTIONS VALUES (14, '审核', '" + Form + ".Audit', NULL, 16, '" + Form + "', NULL, NULL, 1);");
+            Assert.Null(AuthCache.getFunctionInfo(Form + ".Audit"));
+            DynamicBizComponentManager.UnPublish(null);
+            Assert.Equal(Form + ".Audit", AuthCache.getFunctionInfoById("14").FullCode);
+            Execute("valrelio_org", "DELETE FROM T_AUTH_FUNCTIONS WHERE F_FUNCTION_ID = 14;");
+            DynamicBizComponentManager.Publish(null);
             Assert.Null(AuthCache.getFunctionInfo(Form + ".Audit"));
 
             CreateDatabase("valrelio_org_copy", "auth-test-copy.db");
@@ -79,6 +86,7 @@ namespace VALRELIO.Auth.Tests
             {
                 Assert.Null(AuthCache.getFunctionInfo(Form + ".Browse"));
                 Assert.NotNull(AuthCache.getFunctionInfo(Form + ".ManSelf"));
+                Assert.Single(AuthCache.getFunctioninfoByModuleCode(Form));
             }
             finally
             {
@@ -101,6 +109,10 @@ namespace VALRELIO.Auth.Tests
                 AuthCache.ClearCache(AuthCacheType.UserCache);
                 Assert.Same(org, AuthCache.getUserInfo("u1"));
                 Assert.Null(AuthCache.getUserInfo("u2"));
+                UserRelationInfo other = new UserRelationInfo();
+                SessionContext.Current = new SessionContext { UserID = "u2", UserOrgContext = new UserOrgContext { OrgInfo = other } };
+                Assert.Same(other, AuthCache.getUserInfo("u2"));
+                Assert.Same(org, AuthCache.getUserInfo("u1"));
                 SessionContext.Current = null;
                 AuthCache.ClearCache(AuthCacheType.UserCache);
                 Assert.Null(AuthCache.getUserInfo("u1"));

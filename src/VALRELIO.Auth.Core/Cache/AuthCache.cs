@@ -50,11 +50,13 @@ namespace VALRELIO.Auth.Core.Cache
         //取消发布动态组件数据
         static void DynamicBizComponentManager_UnPublishEvent(VALRELIO.Runtime.Metadata.Model.BizComponent.IBizComponentInfo comInfo)
         {
+            ClearCache(AuthCacheType.FunctionCache);
             initFunctionInfo();
         }
         //发布动态组件数据
         static void DynamicBizComponentManager_PublishEvent(IBizComponentInfo comInfo)
         {
+            ClearCache(AuthCacheType.FunctionCache);
             initFunctionInfo();
         }
 		/// <summary>
@@ -161,6 +163,7 @@ namespace VALRELIO.Auth.Core.Cache
             if (!datasourceName.Equals(_dataSourceName))
                 logger.WriteTraceLog(LogLevel.Debug, string.Format("设置缓存数据源:{0}", datasourceName));
             _dataSourceName = datasourceName;
+            moduleFunctionDict = null;
         }
 		/// <summary>
 		/// 初始化功能点信息
@@ -358,7 +361,8 @@ namespace VALRELIO.Auth.Core.Cache
 		{
 			get
 			{
-				if (!authcache.Contains(AuthCacheType.UserCache.ToString()))
+				if (!authcache.Contains(AuthCacheType.UserCache.ToString()) || (SessionContext.Current != null && SessionContext.Current.UserOrgContext != null
+					&& !((Dictionary<string, UserRelationInfo>)authcache.Get(AuthCacheType.UserCache.ToString())).ContainsKey(SessionContext.Current.UserID)))
 				{
 					var infos = getUserRelInfos();
 					if (infos != null)
@@ -376,7 +380,9 @@ namespace VALRELIO.Auth.Core.Cache
 		private static Dictionary<string, UserRelationInfo> getUserRelInfos()
 		{
 			logger.WriteTraceLog(LogLevel.Debug,"获取登陆人员相关信息");
-			Dictionary<string, UserRelationInfo> dict = new Dictionary<string, UserRelationInfo>();
+			Dictionary<string, UserRelationInfo> dict = authcache.Contains(AuthCacheType.UserCache.ToString())
+				? new Dictionary<string, UserRelationInfo>((Dictionary<string, UserRelationInfo>)authcache.Get(AuthCacheType.UserCache.ToString()))
+				: new Dictionary<string, UserRelationInfo>();
 			if (SessionContext.Current != null && SessionContext.Current.UserOrgContext != null)
 			{
 				dict.Add(SessionContext.Current.UserID,SessionContext.Current.UserOrgContext.OrgInfo);
@@ -398,6 +404,11 @@ namespace VALRELIO.Auth.Core.Cache
 			if (authcache.Contains(key))
 			{
 				authcache.Remove(key);
+			}
+			if (cachetype == AuthCacheType.FunctionCache)
+			{
+				authcache.Remove('#' + key);
+				moduleFunctionDict = null;
 			}
 		}
 	}
