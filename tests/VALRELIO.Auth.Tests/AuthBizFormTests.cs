@@ -45,7 +45,11 @@ namespace VALRELIO.Auth.Tests
             Assert.Equal(Form, browse.ModuleCode);
             Assert.Equal(new[] { "EntityAdapter", "VALRELIO.Sample.Employee", "{\"TypeName\":\"VALRELIO.Sample.Employee\"}" },
                 new[] { browse.DataItem.AdapterType, browse.DataItem.FullCode, browse.DataItem.SerializeStr });
-            Assert.Equal(new[] { 1, 1, 1, 1 }, new[] { browse.InstanceSelectAble, browse.ConditonSelectAble, browse.DataItem.InstanceSelectAble, browse.DataItem.ConditonSelectAble });
+            System.Func<FunctionInfo, int[]> selectAble = f => new[] { f.InstanceSelectAble, f.ConditonSelectAble, f.DataItem.InstanceSelectAble, f.DataItem.ConditonSelectAble };
+            Assert.Equal(new[] { 1, -1, 1, -1 }, selectAble(browse));
+            Assert.Equal(new[] { -1, 1, -1, 1 }, selectAble(infos[Form + ".Edit"]));
+            Assert.Equal(new[] { -1, 1, -1, 1 }, selectAble(infos[Form + ".ExportList"]));
+            Assert.Equal(new[] { 0, 0, 0, 0 }, selectAble(infos[Form + ".ManSelf"]));
             Assert.Equal(new[] { Form }, browse.DataItem.ModuleCodes);
 
             Assert.Equal(4, infos[Form + ".Edit"].Label.LabelId);

@@ -369,14 +369,10 @@ namespace VALRELIO.Auth.Core.MetaConfig
                 info.dataItem.mapPropertyName = propertyInfos.MapConditionInfo.Name;
                 info.dataItem.mapTypeName = (propertyInfos.MapConditionInfo as VALRELIOEntityPropertyInfo).PropertyInfoFullName;
             }
-            info.InstanceSelectAble = 1;
-            info.ConditonSelectAble = -1;
-            info.dataItem.InstanceSelectAble = 1;
-            info.dataItem.ConditonSelectAble = -1;
-            if (propertyInfos.Length > 1 && !propertyInfos.NeedMapCondition)
+            if (propertyInfos.Length <= 1 || propertyInfos.NeedMapCondition)
             {
-                info.ConditonSelectAble = 1;
-                info.dataItem.ConditonSelectAble = 1;
+                info.ConditonSelectAble = -1;
+                info.dataItem.ConditonSelectAble = -1;
             }
 
             return info;
