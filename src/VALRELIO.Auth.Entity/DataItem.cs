@@ -111,7 +111,7 @@ namespace VALRELIO.Auth.Entity
         {
             get 
             {
-                if (fullcode.Trim().ToLower().IndexOf("#") >= 0)
+                if (fullcode != null && fullcode.Trim().ToLower().IndexOf("#") >= 0)
                 {
                     return this.fullcode;
                 }

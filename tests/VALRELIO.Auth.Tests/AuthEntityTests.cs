@@ -39,6 +39,7 @@ namespace VALRELIO.Auth.Tests
             FunctionInfo withGroup = FunctionInfo.NewInstance(1, "n", "c", 4, 9L, "m", "g1", null, null);
             Assert.Equal("g1", withGroup.FnGroup.Id);
             Assert.Equal(9L, withGroup.DataItem.Id);
+            Assert.Null(withGroup.DataItem.FullCode);
             Assert.Equal("n", withGroup.DisplayName["zh-CN"]);
             Assert.Equal(4, withGroup.Label.LabelId);
             Assert.Equal(1, withGroup.ConditonSelectAble);

@@ -57,6 +57,8 @@ namespace VALRELIO.Auth.Tests
             AuthResEntity fromRow = EntityMapper.GetEntity<AuthResEntity>(table.Rows[0], "F_ID:ID;F_NAME:Name");
             Assert.Equal("7", fromRow.ID);
             Assert.Equal("seven", fromRow.Name);
+            table.Rows.Add("8", null);
+            Assert.Null(EntityMapper.GetEntity<AuthResEntity>(table.Rows[1], "F_ID:ID;F_NAME:Name").Name);
 
             Multilingual names = EntityMapper.GetMutilingual(Sales().Name);
             Assert.Equal("Sales", names["en-US"]);

@@ -26,6 +26,11 @@ namespace VALRELIO.Auth.Tests
             Assert.Equal(2, back.Count);
             Assert.Equal("b", back[1]["Code"]);
             Assert.Equal(2, back[1]["Count"]);
+
+            DataView withNull = serializer.Deserialize<DataView>("{\"data\":[{\"Code\":null,\"Count\":1},{\"Code\":\"b\",\"Count\":null}]}");
+            Assert.Equal(System.DBNull.Value, withNull[0]["Code"]);
+            Assert.Equal("b", withNull[1]["Code"]);
+            Assert.Equal(System.DBNull.Value, withNull[1]["Count"]);
         }
 
         [Fact]

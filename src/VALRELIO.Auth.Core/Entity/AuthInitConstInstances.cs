@@ -113,13 +113,14 @@ namespace VALRELIO.Auth.Entity
             {
                 if (labelMapDict == null)
                 {
-                    labelMapDict = new Dictionary<int, int>();
-                    labelMapDict.Add(1, 1);
-                    labelMapDict.Add(2, 2);
-                    labelMapDict.Add(3, 4);
-                    labelMapDict.Add(4, 8);
-                    labelMapDict.Add(5, 16);
-                    labelMapDict.Add(6, 32);
+                    Dictionary<int, int> mapDict = new Dictionary<int, int>();
+                    mapDict.Add(1, 1);
+                    mapDict.Add(2, 2);
+                    mapDict.Add(3, 4);
+                    mapDict.Add(4, 8);
+                    mapDict.Add(5, 16);
+                    mapDict.Add(6, 32);
+                    labelMapDict = mapDict;
                 }
                 return labelMapDict;
             }
@@ -142,7 +143,7 @@ namespace VALRELIO.Auth.Entity
             {
                 if (labelGroupDict == null)
                 {
-                    labelGroupDict = new Dictionary<int, List<int>>();
+                    Dictionary<int, List<int>> groupDict = new Dictionary<int, List<int>>();
                     for (int i = 0; i < 6; i++)
                     {
                         Dictionary<int, List<int>> dict = new Dictionary<int, List<int>>();
@@ -154,11 +155,12 @@ namespace VALRELIO.Auth.Entity
 
                             if (dict.Count > 0)
                             {
-                                labelGroupDict = labelGroupDict.Concat(dict).GroupBy(c => c.Key, c => c.Value).ToDictionary(gp => gp.Key, gp => gp.SelectMany(c => c).Distinct().ToList());
+                                groupDict = groupDict.Concat(dict).GroupBy(c => c.Key, c => c.Value).ToDictionary(gp => gp.Key, gp => gp.SelectMany(c => c).Distinct().ToList());
                             }
                         }
                     }
 
+                    labelGroupDict = groupDict;
                 }
                 return labelGroupDict;
             }

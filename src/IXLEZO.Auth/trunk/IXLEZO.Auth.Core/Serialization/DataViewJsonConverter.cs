@@ -33,13 +33,13 @@ namespace VALRELIO.Auth.Serialization
                     {
                         foreach (var key in dicData.Keys)
                         {
-                            dt.Columns.Add(key, dicData[key].GetType());
+                            dt.Columns.Add(key, dicData[key] == null ? typeof(object) : dicData[key].GetType());
                         }
                     }                    
                     var dr = dt.NewRow();
                     foreach (var key in dicData.Keys)
                     {
-                        dr[key] = dicData[key];
+                        dr[key] = dicData[key] ?? DBNull.Value;
                     }
                     dt.Rows.Add(dr);
                 }

@@ -80,7 +80,7 @@ namespace VALRELIO.Auth.Entity
                 case "isselectable":
                     this.IsSelectAble = (bool)obj;
                     break;
-                case "dataitemid":
+                case "dataitem":
                     this.DataItem = (AuthDataItem)obj;
                     break;
                 default:

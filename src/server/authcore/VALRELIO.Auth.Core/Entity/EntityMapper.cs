@@ -183,7 +183,7 @@ namespace VALRELIO.Auth.Entity
             Hashtable propertyNames = getExprList(experssion);//获取表达式中属性列表
             foreach (object obj in propertyNames.Keys) //根据表达式属性名对类属性赋值
             {
-                tEntity.GetType().GetProperty(propertyNames[obj].ToString()).SetValue(tEntity, row[obj.ToString()], null);
+                tEntity.GetType().GetProperty(propertyNames[obj].ToString()).SetValue(tEntity, row.IsNull(obj.ToString()) ? null : row[obj.ToString()], null);
             }
             return tEntity;
         }
