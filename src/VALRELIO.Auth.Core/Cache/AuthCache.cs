@@ -367,7 +367,7 @@ namespace VALRELIO.Auth.Core.Cache
 					var infos = getUserRelInfos();
 					if (infos != null)
 					{
-						authcache.Set(AuthCacheType.UserCache.ToString(), getUserRelInfos());
+						authcache.Set(AuthCacheType.UserCache.ToString(), infos);
 					}
 					else
 					{
