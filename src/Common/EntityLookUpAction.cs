@@ -5,7 +5,7 @@ using System.Linq;
 using System.Web.Script.Serialization;
 using VALRELIO.Auth.Core;
 using VALRELIO.Auth.Core.Adapter;
-
+using VALRELIO.Auth.Entity;
 using VALRELIO.Auth.ViewFormatter;
 using VALRELIO.Runtime.DataObject.Entity;
 using VALRELIO.Runtime.DataObject.Extensions;
@@ -158,21 +158,21 @@ namespace VALRELIO.Auth.Common {
         [AjaxMethod]
         public PageSeInfo GetResEntityPageQueryListByFullName (lookUpActionEntityParam param, string queryTypeValue, string filterExpression, int pageIndex) {
             IEntityAdapter adapter = ResourceAdapterFactory.GetEntityAdapter (param.EntityFullName, param.Scenarios);
-            PageInfo page = adapter.GetPageGridFormatter ().GetListByPageIndex (queryTypeValue, filterExpression, 20, pageIndex);
+            PageInfo page = adapter.GetPageGridFormatter ().GetListByPageIndex (queryTypeValue, filterExpression, AuthInitConstInstances.PageSize, pageIndex);
             return PageSeInfo.GetNewInstance (adapter, page);
         }
 
         [AjaxMethod]
         public AuthPageSeInfo GetAuthResEntityPageQueryList (lookUpActionEntityParam param, string queryTypeValue, string filterExpression, int pageIndex) {
             IEntityAdapter adapter = ResourceAdapterFactory.GetEntityAdapter (param.EntityFullName, param.Scenarios);
-            AuthResEntityPageInfo page = adapter.GetAuthPageGridFormatter ().GetAuthEntityPageInfo (queryTypeValue, filterExpression, 20, pageIndex);
+            AuthResEntityPageInfo page = adapter.GetAuthPageGridFormatter ().GetAuthEntityPageInfo (queryTypeValue, filterExpression, AuthInitConstInstances.PageSize, pageIndex);
             return AuthPageSeInfo.GetNewInstance (adapter, page);
         }
 
         [AjaxMethod]
         public PageSeInfo GetResEntityPageQueryListByScenarios (lookUpActionEntityParam param, string queryTypeValue, string filterExpression, int pageIndex) {
             IEntityAdapter adapter = ResourceAdapterFactory.GetEntityAdapter (param.EntityFullName, param.Scenarios);
-            PageInfo page = adapter.GetPageGridFormatter ().GetListByPageIndex (queryTypeValue, filterExpression, 20, pageIndex);
+            PageInfo page = adapter.GetPageGridFormatter ().GetListByPageIndex (queryTypeValue, filterExpression, AuthInitConstInstances.PageSize, pageIndex);
             return PageSeInfo.GetNewInstance (adapter, page);
         }
 
@@ -396,11 +396,11 @@ namespace VALRELIO.Auth.Common {
             IResAdapter adapter = GetResourceAdapter (param);
             PageInfo pageInfo;
             if (adapter is IEntityAdapter) {
-                pageInfo = ((IEntityAdapter) adapter).GetPageGridFormatter ().GetListByPageIndex (queryClassKey, expression, 20, pageIndex);
+                pageInfo = ((IEntityAdapter) adapter).GetPageGridFormatter ().GetListByPageIndex (queryClassKey, expression, AuthInitConstInstances.PageSize, pageIndex);
                 return PageSeInfo.GetNewInstance ((IEntityAdapter) adapter, pageInfo);
             }
             ResourceController server = new ResourceController (GetResourceAdapter (param));
-            PageInfo page = server.GetPageInfo (queryClassKey, expression, 20, pageIndex);
+            PageInfo page = server.GetPageInfo (queryClassKey, expression, AuthInitConstInstances.PageSize, pageIndex);
 
             return PageSeInfo.GetNewInstance (page);
         }
@@ -411,12 +411,12 @@ namespace VALRELIO.Auth.Common {
 
             AuthResEntityPageInfo pageInfo;
             if (adapter is IEntityAdapter) {
-                pageInfo = ((IEntityAdapter) adapter).GetAuthPageGridFormatter ().GetAuthEntityPageInfo (queryClassKey, expression, 20, pageIndex);
+                pageInfo = ((IEntityAdapter) adapter).GetAuthPageGridFormatter ().GetAuthEntityPageInfo (queryClassKey, expression, AuthInitConstInstances.PageSize, pageIndex);
                 return AuthPageSeInfo.GetNewInstance ((IEntityAdapter) adapter, pageInfo);
             }
 
             ResourceController server = new ResourceController (GetResourceAdapter (param));
-            AuthResEntityPageInfo page = server.GetAuthResEntityPageInfo (queryClassKey, expression, 20, pageIndex);
+            AuthResEntityPageInfo page = server.GetAuthResEntityPageInfo (queryClassKey, expression, AuthInitConstInstances.PageSize, pageIndex);
             return AuthPageSeInfo.GetNewInstance (page);
 
         }

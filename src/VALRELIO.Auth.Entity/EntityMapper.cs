@@ -36,7 +36,7 @@ namespace VALRELIO.Auth.Entity
             }
             catch
             {
-                throw new AuthAdapterException("000004$ADAPTER_ENTITY_MAP_ERROR");
+                throw new AuthAdapterException(AuthAdapterException.ADAPTER_ENTITY_MAP_ERROR);
             }
         }
         /// <summary>
@@ -166,7 +166,7 @@ namespace VALRELIO.Auth.Entity
             }
             catch
             {
-                throw new AuthAdapterException("000004$ADAPTER_ENTITY_MAP_ERROR");
+                throw new AuthAdapterException(AuthAdapterException.ADAPTER_ENTITY_MAP_ERROR);
             }
         }
         
@@ -211,12 +211,12 @@ namespace VALRELIO.Auth.Entity
                     }
                     else
                     {
-                        throw new AuthAdapterException("000004$ADAPTER_ENTITY_MAP_ERROR");
+                        throw new AuthAdapterException(AuthAdapterException.ADAPTER_ENTITY_MAP_ERROR);
                     }
                 }
                 else
                 {
-                    throw new AuthAdapterException("000004$ADAPTER_ENTITY_MAP_ERROR");
+                    throw new AuthAdapterException(AuthAdapterException.ADAPTER_ENTITY_MAP_ERROR);
                 }
             }
             return propertyNames;

@@ -21,7 +21,7 @@ namespace VALRELIO.Auth.Serialization
             JavaScriptSerializer serializer)
         {
             if (dictionary == null)
-                throw new AuthException("000002$JsonDESerialize_ERROR");
+                throw new AuthException(AuthException.JsonDESerialize_ERROR);
             var dt = new DataTable();
             var dataljosnlist = (ArrayList)dictionary["data"];
             if (dictionary.Count > 0)

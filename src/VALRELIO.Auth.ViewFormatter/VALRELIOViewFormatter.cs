@@ -62,7 +62,7 @@ namespace VALRELIO.Auth.ViewFormatter
             getAllList = listMethod;
             if (queryMethod == null)
             {
-                throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "QueryList" });
+                throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "QueryList" });
             }
         }
 
@@ -75,7 +75,7 @@ namespace VALRELIO.Auth.ViewFormatter
             getPageList = pageMethod;
             if (pageMethod == null)
             {
-                throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "pageMethod" });
+                throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "pageMethod" });
             }
         }
 
@@ -88,7 +88,7 @@ namespace VALRELIO.Auth.ViewFormatter
             getChildList = childListMethod;
             if (listMethod == null || childListMethod == null)
             {
-                throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "listMethod,childListMethod" });
+                throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "listMethod,childListMethod" });
             }
 
         }
@@ -104,7 +104,7 @@ namespace VALRELIO.Auth.ViewFormatter
             queryAuthResEntityListEventHandle = queryResEntityListMethod;
             if (resEntityListMethod == null || queryResEntityListMethod == null)
             {
-                throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "resEntityListMethod,queryResEntityListMethod" });
+                throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "resEntityListMethod,queryResEntityListMethod" });
             }
         }
 
@@ -117,7 +117,7 @@ namespace VALRELIO.Auth.ViewFormatter
             getAuthResEntityPageInfoEventHandle = resEntityPageMethod;
             if (resEntityPageMethod == null)
             {
-                throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "resEntityPageMethod" });
+                throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "resEntityPageMethod" });
             }
         }
 
@@ -135,7 +135,7 @@ namespace VALRELIO.Auth.ViewFormatter
             {
                 return getAllList();
             }
-            throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "GetList" });
+            throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "GetList" });
         }
 
         
@@ -146,7 +146,7 @@ namespace VALRELIO.Auth.ViewFormatter
             {
                 return queryList(queryTypeKeyValue,filterExpression);
             }
-            throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "QueryList" });
+            throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "QueryList" });
         }
 
         public IList GetTreeChildList(string typeName, string parentID, int level)
@@ -155,7 +155,7 @@ namespace VALRELIO.Auth.ViewFormatter
             {
                 return getChildList(typeName, parentID, level);
             }
-            throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "GetTreeChildList" });
+            throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "GetTreeChildList" });
         }
 
         public PageInfo GetListByPageIndex(string queryTypeKeyValue, string expression, int pageSize, int pageIndex)
@@ -164,7 +164,7 @@ namespace VALRELIO.Auth.ViewFormatter
             {
                 return getPageList(queryTypeKeyValue, expression, pageIndex, pageSize);
             }
-            throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "GetListByPageIndex" });
+            throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "GetListByPageIndex" });
         }
 
         public IList<IAuthResEntity> GetAuthResEntityList()
@@ -173,7 +173,7 @@ namespace VALRELIO.Auth.ViewFormatter
             {
                 return getAuthResEntityListEventHandle();
             }
-            throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "GetAuthResEntityList" });
+            throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "GetAuthResEntityList" });
         }
 
         public IList<IAuthResEntity> QueryAuthResEntityList(string queryTypeKeyValue, string filterExpression)
@@ -182,7 +182,7 @@ namespace VALRELIO.Auth.ViewFormatter
             {
                 return queryAuthResEntityListEventHandle(queryTypeKeyValue,filterExpression);
             }
-            throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "QueryAuthResEntityList" });
+            throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "QueryAuthResEntityList" });
         }
 
         public AuthResEntityPageInfo GetAuthEntityPageInfo(string queryTypeKeyValue, string expression, int pageSize, int pageIndex)
@@ -191,7 +191,7 @@ namespace VALRELIO.Auth.ViewFormatter
             {
                 return getAuthResEntityPageInfoEventHandle(queryTypeKeyValue, expression, pageSize, pageIndex);
             }
-            throw new ViewFormatterException("000001$NotImplemented_ERROR", new[] { "GetAuthEntityPageInfo" });
+            throw new ViewFormatterException(ViewFormatterException.NotImplemented_ERROR, new[] { "GetAuthEntityPageInfo" });
         }
 
         #endregion

@@ -30,7 +30,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 		internal IList QueryEntityList(string queryKeyValue, string fileterExpression)
@@ -51,7 +51,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 
@@ -67,7 +67,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 		internal IList<IAuthResEntity> GetList()
@@ -78,7 +78,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 		internal IList<IAuthResEntity> QueryList(string queryKeyValue, string fileterExpression)
@@ -89,7 +89,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 		internal AuthResEntityPageInfo GetPageList(string queryKeyValue, string fileterExpression, int pageSize, int pageIndex)
@@ -104,7 +104,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 	}

@@ -33,11 +33,11 @@ namespace VALRELIO.Auth.Core.RuntimeService
 					{
 						_runtimeService = ServiceFactory.GetService(_metaConfig.VALRELIOEntityFullName);
 						if (_runtimeService == null)
-							throw new RuntimeServiceException("000002$RUNTIMESERVICE_CAN_NOT_GET_SERVICE");
+							throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_SERVICE);
 					}
 					catch
 					{
-						throw new RuntimeServiceException("000002$RUNTIMESERVICE_CAN_NOT_GET_SERVICE");
+						throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_SERVICE);
 					}
 				}
 				return _runtimeService;
@@ -131,7 +131,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 		internal IList ExcuteList(string methodName, object[] arguments)
@@ -143,7 +143,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 		private T getPageInfo<T>(IPagedList pageList) where T : PageInfo, new()
@@ -167,7 +167,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			if (objs is IList)
 				return (IList)objs;
 			else
-				throw new AuthAdapterException("000006$ADAPTER_ADAPTER_QUERY_DATA_ERROR");
+				throw new AuthAdapterException(AuthAdapterException.ADAPTER_QUERY_DATA_ERROR);
 		}
 		internal List<AuthResEntity> GetAuthResList(IList entitylist, string mapExpr)
 		{

@@ -41,13 +41,13 @@ namespace VALRELIO.Auth.Core.RuntimeService
 				else
 				{
 					//默认1级为树的根节点
-					resultlist = ((ITreeService)runtimeService).QueryFromRoot(1,null);
+					resultlist = ((ITreeService)runtimeService).QueryFromRoot(rootlevel,null);
 				}
 				return resultlist;
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 
@@ -69,7 +69,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 		internal List<AuthResEntity> GetRootList()
@@ -80,7 +80,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 		internal List<AuthResEntity> GetChildList(int level, string fullCode)
@@ -91,7 +91,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			}
 			catch
 			{
-				throw new RuntimeServiceException("000003$RUNTIMESERVICE_CAN_NOT_GET_DATA");
+				throw new RuntimeServiceException(RuntimeServiceException.RUNTIMESERVICE_CAN_NOT_GET_DATA);
 			}
 		}
 		internal List<AuthResEntity> GetAuthResList(IList list, string parentIdPropertyName, string isLeafPropertyName)
