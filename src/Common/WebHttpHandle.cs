@@ -195,8 +195,8 @@ namespace VALRELIO.Auth.Common
         private AuthDirectRequest CreateDirectParameterByForm()
         {
             HttpRequest req = HttpContext.Current.Request;
-            string namespaceGroup = req.Form["uiController"];
-            string uiName = req.Form["action"];
+            string uiController = req.Form["uiController"];
+            string action = req.Form["action"];
             string jsonArgs = req.Form["args"];
             JArray args;
             try
@@ -210,8 +210,8 @@ namespace VALRELIO.Auth.Common
             }
 
             AuthDirectRequest dr = new AuthDirectRequest();
-            dr.Controller = namespaceGroup;
-            dr.Action = uiName;
+            dr.Controller = uiController;
+            dr.Action = action;
             dr.Args = args;
             return dr;
         }

@@ -23,10 +23,10 @@ namespace VALRELIO.Auth.Serialization
             if (dictionary == null)
                 throw new AuthException(AuthException.JsonDESerialize_ERROR);
             var dt = new DataTable();
-            var dataljosnlist = (ArrayList)dictionary["data"];
+            var dataList = (ArrayList)dictionary["data"];
             if (dictionary.Count > 0)
             {
-                foreach (var data in dataljosnlist)
+                foreach (var data in dataList)
                 {
                     var dicData = (IDictionary<string, object>)data;
                     if (dt.Columns.Count == 0)

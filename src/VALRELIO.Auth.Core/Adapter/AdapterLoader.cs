@@ -11,7 +11,7 @@ namespace VALRELIO.Auth.Core.Adapter
 
         static AdapterLoader()
         {
-            lock (allock)
+            lock (loaderLock)
             {
                 logger.WriteTraceLog(LogLevel.Trace, "加载适配器程序集");
                 Dictionary<string, IResAdapterFactory> temp = new Dictionary<string, IResAdapterFactory>();
@@ -44,7 +44,7 @@ namespace VALRELIO.Auth.Core.Adapter
 
         private static readonly IGTPLog logger = VALRELIOLogManager.GetLogger(typeof(AdapterLoader));
 
-        private static object allock = new object();
+        private static object loaderLock = new object();
         private static ICache authcache = CacheFactory.GetInstance();
         private static Dictionary<string, IResAdapterFactory> adapterFactorys { get { if (authcache.Contains("authFactory")) { return (Dictionary<string, IResAdapterFactory>)authcache.Get("authFactory"); } else { return new Dictionary<string, IResAdapterFactory>(); } } }
         internal static IResAdapterFactory GetAdapterFactory(string adapterid)

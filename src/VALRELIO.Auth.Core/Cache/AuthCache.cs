@@ -173,12 +173,12 @@ namespace VALRELIO.Auth.Core.Cache
 			Dictionary<string, Dictionary<string, FunctionInfo>> dict = null;
 			Dictionary<string, Dictionary<string, FunctionInfo>> idict = null;
             Dictionary<string, FunctionInfo> infos = null;
-			string iuserCacheKey = '#' + _dataSourceName + '|' + AuthCacheType.FunctionCache;
+			string functionIdCacheKey = '#' + _dataSourceName + '|' + AuthCacheType.FunctionCache;
 			if (!authcache.Contains(cachekey))
 			{
 				dict = new Dictionary<string, Dictionary<string, FunctionInfo>>();
 			}
-			if (!authcache.Contains(iuserCacheKey))
+			if (!authcache.Contains(functionIdCacheKey))
 			{
 				idict = new Dictionary<string, Dictionary<string, FunctionInfo>>();
 			}
@@ -197,10 +197,10 @@ namespace VALRELIO.Auth.Core.Cache
                             dict.Add(_dataSourceName, infosdict);
                             authcache.Set(cachekey, dict);
                         }
-                        if (!authcache.Contains(iuserCacheKey) && infoIdDict != null)
+                        if (!authcache.Contains(functionIdCacheKey) && infoIdDict != null)
                         {
                             idict.Add(_dataSourceName, infoIdDict);
-                            authcache.Set(iuserCacheKey, idict);
+                            authcache.Set(functionIdCacheKey, idict);
                         }
                     }
 

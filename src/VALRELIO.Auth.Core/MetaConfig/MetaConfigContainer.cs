@@ -406,44 +406,44 @@ namespace VALRELIO.Auth.Core.MetaConfig
                     switch (tempkey.ToLower())//此处要求统一
                     {
                         case "isgetrootmethod":
-                            SetMetaInfo metafirst2 = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.RootMethodConfig = meatainfo.TreeMethodConfigInfo.RootMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
-                            getPropertyExtData(data, metafirst2, extdatadir);
+                            SetMetaInfo setRootMethodName = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.RootMethodConfig = meatainfo.TreeMethodConfigInfo.RootMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
+                            getPropertyExtData(data, setRootMethodName, extdatadir);
                             break;
                         case "rootinitparams":
-                            SetMetaInfo metafirst1 = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.RootMethodConfig = meatainfo.TreeMethodConfigInfo.RootMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
-                            getOperationExtData(data, metafirst1, extdatadir);
+                            SetMetaInfo setRootMethodParams = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.RootMethodConfig = meatainfo.TreeMethodConfigInfo.RootMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
+                            getOperationExtData(data, setRootMethodParams, extdatadir);
                             break;
                         case "ischildmethod":
-                            SetMetaInfo metafirst4 = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.ChildMethodConfig = meatainfo.TreeMethodConfigInfo.ChildMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
-                            getPropertyExtData(data, metafirst4, extdatadir);
+                            SetMetaInfo setChildMethodName = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.ChildMethodConfig = meatainfo.TreeMethodConfigInfo.ChildMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
+                            getPropertyExtData(data, setChildMethodName, extdatadir);
                             break;
                         case "childmethodinitparams":
-                            SetMetaInfo metafirst3 = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.ChildMethodConfig = meatainfo.TreeMethodConfigInfo.ChildMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
-                            getOperationExtData(data, metafirst3, extdatadir);
+                            SetMetaInfo setChildMethodParams = delegate(MetaConfigInfo meatainfo) { (meatainfo.TreeMethodConfigInfo.ChildMethodConfig = meatainfo.TreeMethodConfigInfo.ChildMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
+                            getOperationExtData(data, setChildMethodParams, extdatadir);
                             break;
                         case "isgridmethod":
-                            SetMetaInfo metafirst6 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.GetListMethodConfig = meatainfo.GridMethodConfigInfo.GetListMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
-                            getPropertyExtData(data, metafirst6, extdatadir);
+                            SetMetaInfo setGridMethodName = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.GetListMethodConfig = meatainfo.GridMethodConfigInfo.GetListMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
+                            getPropertyExtData(data, setGridMethodName, extdatadir);
                             break;
                         case "girdinitparams":
-                            SetMetaInfo metafirst5 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.GetListMethodConfig = meatainfo.GridMethodConfigInfo.GetListMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
-                            getOperationExtData(data, metafirst5, extdatadir);
+                            SetMetaInfo setGridMethodParams = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.GetListMethodConfig = meatainfo.GridMethodConfigInfo.GetListMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
+                            getOperationExtData(data, setGridMethodParams, extdatadir);
                             break;
                         case "isquerymethod":
-                            SetMetaInfo metafirst8 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.QueryListMethodConfig = meatainfo.GridMethodConfigInfo.QueryListMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
-                            getPropertyExtData(data, metafirst8, extdatadir);
+                            SetMetaInfo setQueryMethodName = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.QueryListMethodConfig = meatainfo.GridMethodConfigInfo.QueryListMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
+                            getPropertyExtData(data, setQueryMethodName, extdatadir);
                             break;
                         case "querymethodinitparams":
-                            SetMetaInfo metafirst7 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.QueryListMethodConfig = meatainfo.GridMethodConfigInfo.QueryListMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
-                            getOperationExtData(data, metafirst7, extdatadir);
+                            SetMetaInfo setQueryMethodParams = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.QueryListMethodConfig = meatainfo.GridMethodConfigInfo.QueryListMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
+                            getOperationExtData(data, setQueryMethodParams, extdatadir);
                             break;
                         case "isgetpagemethod":
-                            SetMetaInfo metafirst10 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.PageListMethodConfig = meatainfo.GridMethodConfigInfo.PageListMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
-                            getPropertyExtData(data, metafirst10, extdatadir);
+                            SetMetaInfo setPageMethodName = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.PageListMethodConfig = meatainfo.GridMethodConfigInfo.PageListMethodConfig ?? new MethodConfigInfo()).MethodName = item.Name; };
+                            getPropertyExtData(data, setPageMethodName, extdatadir);
                             break;
                         case "pagemethodinitparams":
-                            SetMetaInfo metafirst9 = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.PageListMethodConfig = meatainfo.GridMethodConfigInfo.PageListMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
-                            getOperationExtData(data, metafirst9, extdatadir);
+                            SetMetaInfo setPageMethodParams = delegate(MetaConfigInfo meatainfo) { (meatainfo.GridMethodConfigInfo.PageListMethodConfig = meatainfo.GridMethodConfigInfo.PageListMethodConfig ?? new MethodConfigInfo()).MethodParams = data.Value; };
+                            getOperationExtData(data, setPageMethodParams, extdatadir);
                             break;
                     }
                     #endregion

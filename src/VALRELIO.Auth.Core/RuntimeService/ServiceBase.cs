@@ -20,7 +20,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 		protected const string IDKey = "ID";
 		protected const string NameKey = "Name";
 		private IService _runtimeService;
-		private Type _assemType;
+		private Type _serviceType;
 		protected MeataConfigPropertyInfos _metaConfig;
 
 		protected IService runtimeService
@@ -47,7 +47,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 		protected ServiceBase(MeataConfigPropertyInfos metaConfig)
 		{
 			_metaConfig = metaConfig;
-			_assemType = runtimeService.GetType();
+			_serviceType = runtimeService.GetType();
 		}
 		internal List<IAuthResEntity> GetAuthInfoList(IList entitylist)
 		{
@@ -114,7 +114,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			{
 
 				result = new T();
-				MethodInfo methodinfo = _assemType.GetMethod(methodName);
+				MethodInfo methodinfo = _serviceType.GetMethod(methodName);
 				object invokeresult = methodinfo.Invoke(runtimeService, arguments);
 				if (invokeresult is IPagedList)
 				{
@@ -138,7 +138,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 		{
 			try
 			{
-				MethodInfo methodinfo = _assemType.GetMethod(methodName);
+				MethodInfo methodinfo = _serviceType.GetMethod(methodName);
 				return getList(methodinfo.Invoke(runtimeService, arguments));
 			}
 			catch
