@@ -20,8 +20,7 @@ namespace VALRELIO.Auth.Common {
         [AjaxMethod]
         public IGTPPropertyInfoCollection GetPropertyInfo (lookUpActionEntityParam param) {
             IEntityAdapter adapter = ResourceAdapterFactory.GetEntityAdapter (param.EntityFullName, param.Scenarios);
-            IGTPPropertyInfoCollection colitem = adapter.GetMetaInfoList ();
-            return colitem;
+            return adapter.GetMetaInfoList ();
         }
 
         [AjaxMethod]
@@ -34,16 +33,13 @@ namespace VALRELIO.Auth.Common {
         public IGTPPropertyInfoCollection GetChildPropertyInfo (lookUpActionEntityParam param, string childTypeName) {
 
             IEntityAdapter adapter = ResourceAdapterFactory.GetEntityAdapter (param.EntityFullName, param.Scenarios);
-            IGTPPropertyInfoCollection colitem = adapter.GetMetaChildInfoList (childTypeName);
-
-            return colitem;
+            return adapter.GetMetaChildInfoList (childTypeName);
         }
 
         [AjaxMethod]
         public IGTPPropertyInfoCollection GetGridMetaDataInfo (lookUpActionEntityParam param) {
             IEntityAdapter adapter = ResourceAdapterFactory.GetEntityAdapter (param.EntityFullName, param.Scenarios);
-            IGTPPropertyInfoCollection colitem = adapter.GetMetaInfoList ();
-            return colitem;
+            return adapter.GetMetaInfoList ();
         }
 
         [AjaxMethod]
@@ -311,8 +307,7 @@ namespace VALRELIO.Auth.Common {
         #region newest
 
         private IResAdapter GetResourceAdapter (lookUpActionParam param) {
-            IResAdapter adapter = ResourceAdapterFactory.GetAdapter (param.AdapterId, param.JsonStr, param.Scenarios);
-            return adapter;
+            return ResourceAdapterFactory.GetAdapter (param.AdapterId, param.JsonStr, param.Scenarios);
         }
 
         [AjaxMethod]

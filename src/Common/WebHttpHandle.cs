@@ -231,7 +231,7 @@ namespace VALRELIO.Auth.Common
                 {
                     string jsonData = sr.ReadToEnd();
 
-                    return JsonConvert.DeserializeObject<AuthDirectRequest>(jsonData); ;
+                    return JsonConvert.DeserializeObject<AuthDirectRequest>(jsonData);
                 }
 
                 

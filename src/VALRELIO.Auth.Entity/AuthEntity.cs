@@ -55,9 +55,8 @@ namespace VALRELIO.Auth.Entity
         /// <returns></returns>
         public VALRELIOEntity GetRuntimeEntity(Assembly assembly)
         { 
-            var entity=EntityMapper.GetRuntimeEntity(assembly, this.runtimeEntityTypeFullName,
+            return EntityMapper.GetRuntimeEntity(assembly, this.runtimeEntityTypeFullName,
                 this, this.MapExpr);
-            return entity;
         }
         /// <summary>
         /// 权限实体到运行时实体的映射表达式

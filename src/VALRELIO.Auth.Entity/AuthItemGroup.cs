@@ -29,14 +29,13 @@ namespace VALRELIO.Auth.Entity
         {
             get
             {
-                string experssion =
+                return
                     "Id:Id;" +
                     "Code:Code;" +
                     "Name:Name;" +
                     "GroupType:GroupType;" +
                     "IsSelectAble:IsSelectAble;" +
                     "DataItem:Resource";
-                return experssion;
             }
         }
 
@@ -103,7 +102,7 @@ namespace VALRELIO.Auth.Entity
 
         public static AuthItemGroup NewInstance(string id, Multilingual name, long gptype, bool isselectable, AuthDataItem authdataitem, string modulecode)
         {
-            var nfg = new AuthItemGroup
+            return new AuthItemGroup
             {
                 Id = id,
                 Name = name,
@@ -112,33 +111,30 @@ namespace VALRELIO.Auth.Entity
                 IsSelectAble = isselectable,
                 DataItem = authdataitem,
             };
-            return nfg;
         }
 
         #region Common
 
         public static AuthItemGroup NewInstance(Multilingual name, string modulecode)
         {
-            var nfg = new AuthItemGroup
+            return new AuthItemGroup
             {
                 Code = modulecode,
                 GroupType = 1L,
                 IsSelectAble = true,
                 Name = name,
             };
-            return nfg;
         }
 
         public static AuthItemGroup NewInstance(string modulecode)
         {
-            var nfg = new AuthItemGroup
+            return new AuthItemGroup
             {
                 Code = modulecode,
                 GroupType = 0L,
                 IsSelectAble = false,
                 Name = AuthInitConstInstances.UnGroupName,
             };
-            return nfg;
         }
 
         #endregion

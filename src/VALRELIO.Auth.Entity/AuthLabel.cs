@@ -65,11 +65,10 @@ namespace VALRELIO.Auth.Entity
         {
             get
             {
-                string experssion =
+                return
                     "LabelId:LabelId;" +
                     "Name:LabelName;" +
                     "IsInner:LabelIsinner";
-                return experssion;
             }
         }
 

@@ -225,7 +225,7 @@ namespace VALRELIO.Auth.Entity
         public static AuthDataItem NewInstance(Multilingual name, string typefullname,
             string code,string modulecode)
         {
-            AuthDataItem instance = new AuthDataItem
+            return new AuthDataItem
             {
                 Id = 0,
                 Name = name,
@@ -237,7 +237,6 @@ namespace VALRELIO.Auth.Entity
                 serializeStr = "{\"TypeName\":\""+typefullname+"\"}",
                 valrelioEntityTypeName=typefullname,
             };
-            return instance;
         }
 
         /// <summary>
@@ -257,8 +256,7 @@ namespace VALRELIO.Auth.Entity
         {
             AuthDataItem instance = new AuthDataItem();
             instance.Id = id;
-            Multilingual mname = new Multilingual("zh-CN", name);
-            instance.Name = mname;
+            instance.Name = new Multilingual("zh-CN", name);
             instance.AdapterType = adaptertype;
             instance.AdapterName = adaptername;
             instance.FullCode = fullcode;

@@ -71,8 +71,7 @@ namespace VALRELIO.Auth.Entity
         {
             FunctionInfo fnInfo = new FunctionInfo();
             fnInfo.functionID = functionid;
-            var mul = new Multilingual("zh-CN",name);
-            fnInfo.displayname = mul;
+            fnInfo.displayname = new Multilingual("zh-CN",name);
             fnInfo.fullcode = code;
 
             AuthLabel al = new AuthLabel();
@@ -95,8 +94,7 @@ namespace VALRELIO.Auth.Entity
         {
             FunctionInfo fnInfo = new FunctionInfo();
             fnInfo.functionID = functionid;
-            var mul = new Multilingual("zh-CN", name);
-            fnInfo.displayname = mul;
+            fnInfo.displayname = new Multilingual("zh-CN", name);
             fnInfo.fullcode = code;
 
             AuthLabel al = new AuthLabel();
@@ -122,7 +120,7 @@ namespace VALRELIO.Auth.Entity
         {
             get
             {
-                string mapexpr =
+                return
                     "DataItem:Resource;" +
                     "Label:Label;" +
                     "FullCode:FullCode;" +
@@ -133,7 +131,6 @@ namespace VALRELIO.Auth.Entity
                     "ConditonSelectAble:ConditionSelectable;"+
                     "InstanceSelectAble:InstanceSelectable;"+
                     "ColumnSelectAble:ColumnsSelectable";
-                return mapexpr;
             }
         }
 

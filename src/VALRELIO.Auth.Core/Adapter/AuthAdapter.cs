@@ -206,7 +206,6 @@ namespace VALRELIO.Auth.Core.Adapter
             _metaConfig = MetaConfigContainer.GetMeataConfigPropertyInfos(scenarios, entityTypeName, null);
 
             logger.WriteTraceLog(LogLevel.Trace,"获取gridService");
-            var type = _metaConfig.EntityType;
 
         }
 
@@ -254,13 +253,11 @@ namespace VALRELIO.Auth.Core.Adapter
 
         protected virtual List<AuthResEntity> GetRootResource(string panrentIdPropertyName, string isLeafPropertyName)
         {
-            List<AuthResEntity> lstTemp = GetTreeAuthResList(getRootList(),panrentIdPropertyName,isLeafPropertyName);
-            return lstTemp;
+            return GetTreeAuthResList(getRootList(),panrentIdPropertyName,isLeafPropertyName);
         }
         public virtual List<AuthResEntity> GetRootResource()
         {
-            List<AuthResEntity> lstTemp = GetAuthResList(getRootList());
-            return lstTemp;
+            return GetAuthResList(getRootList());
         }
 
         public virtual List<AuthResEntity> GetChildResources(string typeName, string parentID, int level)
@@ -287,7 +284,7 @@ namespace VALRELIO.Auth.Core.Adapter
                     return getChildList(level, parentid);
                 }, _metaConfig.MetaCfgInfo.KeyPropertyName
                 , _metaConfig.MetaCfgInfo.NamePropertyName);
-            return (VALRELIOViewFormatter)_treeFormatter;
+            return _treeFormatter;
         }
         protected virtual IList getRootList()
         {
@@ -309,7 +306,7 @@ namespace VALRELIO.Auth.Core.Adapter
                     return queryEntitlyList(queryTypeValue, filgerExprssion);
                 }, _metaConfig.MetaCfgInfo.KeyPropertyName
                 , _metaConfig.MetaCfgInfo.NamePropertyName);
-            return (VALRELIOViewFormatter)_gridFormatter;
+            return _gridFormatter;
         }
         protected virtual IList getEntityList()
         {

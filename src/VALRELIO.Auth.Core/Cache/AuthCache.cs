@@ -189,7 +189,7 @@ namespace VALRELIO.Auth.Core.Cache
                     //从数据库中检索信息，
                     if (!authcache.Contains(cachekey))
                     {
-                        Dictionary<string, FunctionInfo> infoIdDict = new Dictionary<string, FunctionInfo>();
+                        Dictionary<string, FunctionInfo> infoIdDict;
                         Dictionary<string, FunctionInfo> infosdict = getFunctionInfos(out infoIdDict);
 
                         if (!authcache.Contains(cachekey) && infosdict != null)

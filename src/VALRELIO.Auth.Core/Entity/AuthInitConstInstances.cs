@@ -146,12 +146,9 @@ namespace VALRELIO.Auth.Entity
                     Dictionary<int, List<int>> groupDict = new Dictionary<int, List<int>>();
                     for (int i = 0; i < 6; i++)
                     {
-                        Dictionary<int, List<int>> dict = new Dictionary<int, List<int>>();
-
                         for (int j = 0; j < 6; j++)
                         {
-                            dict = new Dictionary<int, List<int>>();
-                            dict = getLabelMapDict(i, j);
+                            Dictionary<int, List<int>> dict = getLabelMapDict(i, j);
 
                             if (dict.Count > 0)
                             {
@@ -180,9 +177,8 @@ namespace VALRELIO.Auth.Entity
                 //循环初始标签库
                 for (int i = 0; i < index; i++)
                 {
-                    Dictionary<int, List<int>> dict2 = new Dictionary<int, List<int>>();
                     //移动光标
-                    dict2 = getLabelMapDict(i, cousorindex - 1); ;
+                    Dictionary<int, List<int>> dict2 = getLabelMapDict(i, cousorindex - 1);
 
                     if (dict2.Count > 0)
                     {
@@ -200,7 +196,6 @@ namespace VALRELIO.Auth.Entity
             }
             else if (cousorindex == 0)
             {
-                dict = new Dictionary<int, List<int>>();
                 List<int> list = new List<int>();
 
                 list.Add(labelStrList[index]);

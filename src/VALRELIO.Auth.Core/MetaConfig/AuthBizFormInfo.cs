@@ -205,7 +205,6 @@ namespace VALRELIO.Auth.Core.MetaConfig
             name = new Multilingual(authItemInfo.Alias);
             authLabel = AuthLabel.NewInstance(authItemInfo.Label);
             code = bizFormInfo.ModuleCode + "." + authItemInfo.Name;
-            name = new Multilingual(authItemInfo.Alias);
             authDataObjType = authItemInfo.DataObjectType;
             string key;
             if ((key = authItemInfo.AuthorizationType) != null)
@@ -303,8 +302,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
         {
             AuthDataItem dataItem = new AuthDataItem();
             dataItem.Name = this.bizFormInfo.MasterEntityName;
-            string key;
-            switch (key = this.authDataObjType)
+            switch (this.authDataObjType)
             {
                 case "Entity":
                     dataItem.AdapterName = "实体适配器";

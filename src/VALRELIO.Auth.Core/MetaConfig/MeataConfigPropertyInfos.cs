@@ -310,7 +310,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
                         }
                         else
                         {
-                            filter = filter = getFilter(this._metaCfgInfos.GridMethodConfigInfo.CategoryPropertyName, queryKeyValue, false);
+                            filter = getFilter(this._metaCfgInfos.GridMethodConfigInfo.CategoryPropertyName, queryKeyValue, false);
                         }
 
                     }
@@ -327,7 +327,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
                         }
                         else
                         {
-                            filter = filter = getFilter(this._metaCfgInfos.GridMethodConfigInfo.CategoryPropertyName, queryKeyValue, false);
+                            filter = getFilter(this._metaCfgInfos.GridMethodConfigInfo.CategoryPropertyName, queryKeyValue, false);
                         }
 
                     }

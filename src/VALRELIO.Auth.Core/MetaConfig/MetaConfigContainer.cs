@@ -162,7 +162,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
             }
 
             VALRELIOEntityPropertyInfoCollection tempin = new VALRELIOEntityPropertyInfoCollection();
-            string dispalyname = ((object)ginfo.Alias).ToString();
+            string dispalyname = ginfo.Alias.ToString();
             tempin.DisplayName = string.IsNullOrEmpty(dispalyname) ? valrelioTypeFullName : dispalyname;
             tempin.Name = valrelioTypeFullName;
             if (ginfo.ObjectType == RootObjectType.Entity)
@@ -186,7 +186,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
             tempinfo.Name = info.Name;
             tempinfo.PropertyInfoType = (VALRELIOEntityPropertyInfoType)info.DataType.BasicType;
             tempinfo.PropertyInfoFullName = info.DataType.FullTypeName;
-            tempinfo.DisplayName = string.IsNullOrEmpty(((object)info.Alias).ToString().Trim()) ? info.Name : ((object)info.Alias).ToString();
+            tempinfo.DisplayName = string.IsNullOrEmpty(info.Alias.ToString().Trim()) ? info.Name : info.Alias.ToString();
             return tempinfo;
         }
 
@@ -546,8 +546,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
                 {
                     if (!metacfgdict.ContainsKey(strexport.ToLower()))
                     {
-                        MetaConfigInfo tempi = new MetaConfigInfo();
-                        tempi = metacfgdict[InitExtDataValueStr].Copy();
+                        MetaConfigInfo tempi = metacfgdict[InitExtDataValueStr].Copy();
                         metaevent(tempi);
                         metacfgdict.Add(strexport.ToLower(), tempi);
                     }
@@ -578,8 +577,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
                 {
                     if (!metacfgdict.ContainsKey(strexport.ToLower()))
                     {
-                        MetaConfigInfo tempi = new MetaConfigInfo();
-                        tempi = metacfgdict[InitExtDataValueStr].Copy();
+                        MetaConfigInfo tempi = metacfgdict[InitExtDataValueStr].Copy();
                         metaevent(tempi);
                         tempi.IsCollection = true;
                         tempi.IsCompose = true;

@@ -63,7 +63,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 				if (_metaConfig.MetaCfgInfo.GridMethodConfigInfo != null && _metaConfig.MetaCfgInfo.GridMethodConfigInfo.PageListMethodConfig != null)
 					return ExcutePage<PageInfo>(_metaConfig.MetaCfgInfo.GridMethodConfigInfo.PageListMethodConfig, criteria, pageSize, pageIndex);
 				else
-					return ExcutePage<PageInfo>((IMethodInfo)null, criteria, pageSize, pageIndex);
+					return ExcutePage<PageInfo>(null, criteria, pageSize, pageIndex);
 			}
 			catch
 			{
@@ -100,7 +100,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 				if (_metaConfig.MetaCfgInfo.GridMethodConfigInfo != null && _metaConfig.MetaCfgInfo.GridMethodConfigInfo.PageListMethodConfig != null)
 					return ExcutePage<AuthResEntityPageInfo>(_metaConfig.MetaCfgInfo.GridMethodConfigInfo.PageListMethodConfig, criteria, pageSize, pageIndex);
 				else
-					return ExcutePage<AuthResEntityPageInfo>((IMethodInfo)null, criteria, pageSize, pageIndex);
+					return ExcutePage<AuthResEntityPageInfo>(null, criteria, pageSize, pageIndex);
 			}
 			catch
 			{
