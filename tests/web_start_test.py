@@ -1,5 +1,5 @@
 #!/usr/bin/env python3
-"""J1: starts the site as the README says (web/run.sh) on free loopback ports, posts to its handler, stops it."""
+"""Starts the site as the README says (web/run.sh) on free loopback ports, posts to its handler, stops it."""
 import json, os, signal, socket, subprocess, sys, time, urllib.parse, urllib.request
 
 ROOT = os.path.dirname(os.path.dirname(os.path.abspath(__file__)))
