@@ -94,7 +94,7 @@ namespace VALRELIO.Auth.Entity
                     if (sourceEntity.GetType().GetProperty(obj).PropertyType == typeof(Multilingual))
                     {
                         var mtl = (Multilingual)sourceEntity.Get(obj);
-                        runtimeEntity.Set(propertyNames[obj].ToString(), mtl.ToString());
+                        runtimeEntity.Set(propertyNames[obj].ToString(), mtl == null ? null : mtl.ToString());
                     }
                    
                 }
@@ -137,7 +137,7 @@ namespace VALRELIO.Auth.Entity
                        soureceObj= sourceEntity.GetType().GetProperty(obj).GetValue(sourceEntity, null);
                     }
                  //AuthResEntity不继承直接类型赋值   
-                    if(sourceEntity.GetType().GetProperty(obj).PropertyType.IsInstanceOfType(tEntity.GetType().GetProperty(propertyNames[obj].ToString()).PropertyType)||tEntity.GetType().GetProperty(propertyNames[obj].ToString()).PropertyType==sourceEntity.GetType().GetProperty(obj).PropertyType)
+                    if(tEntity.GetType().GetProperty(propertyNames[obj].ToString()).PropertyType.IsAssignableFrom(sourceEntity.GetType().GetProperty(obj).PropertyType)||tEntity.GetType().GetProperty(propertyNames[obj].ToString()).PropertyType==sourceEntity.GetType().GetProperty(obj).PropertyType)
                     {
                         tEntity.GetType().GetProperty(propertyNames[obj].ToString()).SetValue(tEntity, soureceObj, null);
                     }
@@ -147,7 +147,7 @@ namespace VALRELIO.Auth.Entity
                         if (sourceEntity.GetType().GetProperty(obj).PropertyType == typeof(MultilingualString))
                         {
                             var mtl = (MultilingualString) soureceObj;
-                            tEntity.GetType().GetProperty(propertyNames[obj].ToString()).SetValue(tEntity, mtl.Get(culturename), null);
+                            tEntity.GetType().GetProperty(propertyNames[obj].ToString()).SetValue(tEntity, mtl == null ? null : mtl.Get(culturename), null);
                         }
                         else
                         {

@@ -31,6 +31,7 @@ namespace VALRELIO.Auth.Tests
             Assert.Equal(12L, fnGroup.Id);
             Assert.Equal("基本", fnGroup.Name);
             Assert.Equal("员工", fnGroup.Resource.Name);
+            Assert.Null(((FnGroup)AuthItemGroup.NewInstance("13", null, 1, true, item, "m").GetRuntimeEntity(typeof(FnGroup).Assembly)).Name);
         }
 
         [Fact]

@@ -4,6 +4,7 @@ using System.Linq;
 using VALRELIO.Auth.Core.Adapter;
 using VALRELIO.Auth.Entity;
 using VALRELIO.Runtime.Biz.Service;
+using VALRELIO.Runtime.DataObject.Entity;
 using VALRELIO.Runtime.Metadata.Model;
 using VALRELIO.Sample;
 using Xunit;
@@ -27,6 +28,9 @@ namespace VALRELIO.Auth.Tests
             Assert.Equal("销售部", res.Name);
             Assert.Equal("01.01", res.ParentID);
             Assert.True(res.IsLeaf);
+            Assert.Null(EntityMapper.GetEntity<AuthResEntity>(new Dept { ID = "D9" }, "ID:ID;Name:Name").Name);
+            Employee zhang = ServiceFactory.GetService("VALRELIO.Sample.Employee").Query(null).Cast<Employee>().First();
+            Assert.Same(zhang.Dept, EntityMapper.GetEntity<DeptHolder>(zhang, "Dept:Dept").Dept);
 
             MultilingualField.CurrentCulture = new CultureInfo("en-US");
             try
@@ -37,6 +41,11 @@ namespace VALRELIO.Auth.Tests
             {
                 MultilingualField.CurrentCulture = new CultureInfo("zh-CN");
             }
+        }
+
+        public class DeptHolder
+        {
+            public BaseTree Dept { get; set; }
         }
 
         [Fact]
