@@ -14,7 +14,7 @@ namespace VALRELIO.Auth.Serialization
         public override IDictionary<string, object> Serialize(object obj, JavaScriptSerializer serializer)
         {
             var dv = obj as DataView;
-            return JsonSerializer.ToDictionary(dv.Table);
+            return JsonSerializer.ToDictionary(dv.ToTable());
         }
 
         public override object Deserialize(IDictionary<string, object> dictionary, Type type,

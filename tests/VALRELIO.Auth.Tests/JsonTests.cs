@@ -27,6 +27,10 @@ namespace VALRELIO.Auth.Tests
             Assert.Equal("b", back[1]["Code"]);
             Assert.Equal(2, back[1]["Count"]);
 
+            table.DefaultView.RowFilter = "Count > 0";
+            table.DefaultView.Sort = "Count DESC";
+            Assert.Equal("{\"data\":[{\"Code\":\"b\",\"Count\":2},{\"Code\":\"a\",\"Count\":1}]}", serializer.Serialize(table.DefaultView));
+
             DataView withNull = serializer.Deserialize<DataView>("{\"data\":[{\"Code\":null,\"Count\":1},{\"Code\":\"b\",\"Count\":null}]}");
             Assert.Equal(System.DBNull.Value, withNull[0]["Code"]);
             Assert.Equal("b", withNull[1]["Code"]);
