@@ -23,7 +23,7 @@ namespace VALRELIO.Auth.Common
 {
     public abstract class WebHttpHandle : VALRELIOHttpHandler
     {
-        private const string ErrorJsonString = "{isSuccess: false, resultMsg: '序列化失败', 'statusCode': 'ERROR','StackMsg':''}";
+        private const string ErrorJsonString = "{\"isSuccess\": false, \"resultMsg\": \"序列化失败\", \"statusCode\": \"ERROR\",\"StackMsg\":\"\"}";
 
         private static readonly IGTPLog logger = VALRELIOLogManager.GetLogger<WebHttpHandle>();
 
@@ -302,7 +302,7 @@ namespace VALRELIO.Auth.Common
                             if (string.IsNullOrEmpty(entityTypeName))
                             {
                                 //如果没有，则在参数类型上查找
-                                BusinessAttribute attr = (BusinessAttribute)(type.GetCustomAttributes(typeof(BusinessAttribute), true))[0];
+                                BusinessAttribute attr = (BusinessAttribute)Attribute.GetCustomAttribute(type, typeof(BusinessAttribute), true);
                                 if (attr != null)
                                 {
                                     entityTypeName = attr.MetadataName;

@@ -170,8 +170,8 @@ namespace VALRELIO.Auth.Core.Cache
 		/// </summary>
 		private static void initFunctionInfo()
 		{
-			Dictionary<string, Dictionary<string, FunctionInfo>> dict = null;
-			Dictionary<string, Dictionary<string, FunctionInfo>> idict = null;
+			Dictionary<string, Dictionary<string, FunctionInfo>> dict = new Dictionary<string, Dictionary<string, FunctionInfo>>();
+			Dictionary<string, Dictionary<string, FunctionInfo>> idict = new Dictionary<string, Dictionary<string, FunctionInfo>>();
             Dictionary<string, FunctionInfo> infos = null;
 			string functionIdCacheKey = '#' + _dataSourceName + '|' + AuthCacheType.FunctionCache;
 			if (!authcache.Contains(cachekey))
