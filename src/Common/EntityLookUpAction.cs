@@ -104,11 +104,11 @@ namespace VALRELIO.Auth.Common {
 
         private List<string[]> GetEntityClassQueryList (IEntityAdapter adapter) {
             string keyName = ((VALRELIOEntityPropertyInfoCollection) adapter.GetMetaInfoList ()).KeyProperty.Name;
-            string nameName = getNamePropertyInfo ((VALRELIOEntityPropertyInfoCollection) adapter.GetMetaInfoList ()).Name;
+            string nameName = getNamePropertyInfo ((VALRELIOEntityPropertyInfoCollection) adapter.GetMetaInfoList ())?.Name;
             IList objlist = adapter.GetGridFormatter ().GetList ();
             List<string[]> item = new List<string[]> ();
             foreach (VALRELIOEntity entity in objlist) {
-                string[] strlist = new string[] { entity.Get (keyName).ToString (), entity.Get (nameName).ToString () };
+                string[] strlist = new string[] { entity.Get (keyName).ToString (), nameName == null ? "" : Convert.ToString (entity.Get (nameName)) };
                 item.Add (strlist);
             }
             return item;
@@ -193,7 +193,7 @@ namespace VALRELIO.Auth.Common {
                         nameItemDict.Add (nameEntity.Get (idProp.Name).ToString (), (
                             (MultilingualString) itemvalue).ToString ());
                     } else {
-                        nameItemDict.Add (nameEntity.Get (idProp.Name).ToString (), itemvalue.ToString ());
+                        nameItemDict.Add (nameEntity.Get (idProp.Name).ToString (), Convert.ToString (itemvalue));
                     }
                 }
 

@@ -73,7 +73,9 @@ namespace VALRELIO.Auth.Tests
             Assert.Null(infos["Remark"]);
 
             Assert.True(action.GetPropertyInfo(Entity(Dept)).TreeAble);
-            Assert.Equal(new[] { "ID", "Name", "Code", "Kind" }, Names(action.GetGridMetaDataInfo(Entity(Employee, "@data"))));
+            IGTPPropertyInfoCollection grid = action.GetGridMetaDataInfo(Entity(Employee, "@data"));
+            Assert.Equal(new[] { "ID", "Name", "Code", "Kind" }, Names(grid));
+            Assert.All(grid, p => Assert.Same(grid, p.PropertyInfos));
             Assert.Equal(new[] { "ID", "Name", "Code", "Kind", "Dept", "Remark" }, Names(action.GetPropertyInfo(Entity(Employee, "audit"))));
             Assert.Equal(new[] { "ID" }, Names(action.GetPropertyInfo(Entity(Person, "brief"))));
             Assert.Equal(5, action.GetEntityMetaQueryListByFullName(Entity(Employee, "other"), "").Length);
@@ -85,6 +87,7 @@ namespace VALRELIO.Auth.Tests
 
             AuthMetaData meta = action.GetAuthMetaInfo(Entity(Employee));
             Assert.Equal(new[] { "ID", "Name", "Kind" }, new[] { meta.IdPropertyName, meta.NamePropertyName, meta.ExtDataPropertyName });
+            Assert.Equal("Name", action.GetAuthMetaInfo(Entity(Person)).NamePropertyName);
         }
 
         [Fact]
@@ -119,6 +122,22 @@ namespace VALRELIO.Auth.Tests
             InCulture("en-US", () => Assert.Equal(new[] { "Sales", "Research" },
                 action.GetResEntityChildDataByScenarios(Entity(Dept), "01", Dept, 1).Select(r => r.Name).ToArray()));
             Assert.Equal(2, action.GetEntityRootDataByScenarios(Entity(Dept)).Length);
+
+            TreeAdapter adapter = new TreeAdapter();
+            Assert.Null(adapter.TreeNodes(null)[0].ParentID);
+            Assert.Equal("C03", adapter.TreeNodes("Code")[0].ParentID);
+        }
+
+        private class TreeAdapter : EntityAdapter
+        {
+            public TreeAdapter() : base(new DeserializeInfo { TypeName = Employee }, null)
+            {
+            }
+
+            public List<AuthResEntity> TreeNodes(string parentIdPropertyName)
+            {
+                return GetTreeAuthResList(GetGridFormatter().GetList(), parentIdPropertyName, null);
+            }
         }
 
         [Fact]

@@ -139,7 +139,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
                 }
                 if (_metaCfgInfos.GridMethodConfigInfo.VisablePropertys.Contains(item.Name))
                 {
-                    gridinfos.Add(getEntityPropertyInfo(item, true,infos, metaEngine));
+                    gridinfos.Add(getEntityPropertyInfo(item, true,gridinfos, metaEngine));
                 }
             }
             return new Dictionary<string, VALRELIOEntityPropertyInfoCollection> {

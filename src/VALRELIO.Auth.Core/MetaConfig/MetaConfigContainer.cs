@@ -91,7 +91,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
                 result = paraths[0];
                 foreach (string prostr in paraths)
                 {
-                    if (prostr != tempstr)
+                    if (!ReferenceEquals(prostr, tempstr))
                     {
                         atempnfo = (VALRELIOEntityPropertyInfo)tempinfos[prostr];
                         tempinfos = GetVALRELIOPropertyInfos(atempnfo, metaEngine);
@@ -129,7 +129,7 @@ namespace VALRELIO.Auth.Core.MetaConfig
             result = paraths[0];
             foreach (string prostr in paraths)
             {
-                if (prostr != tempstr)
+                if (!ReferenceEquals(prostr, tempstr))
                 {
                     atempnfo = (VALRELIOEntityPropertyInfo)tempinfos[prostr];
                     tempinfos = GetVALRELIOPropertyInfos(atempnfo, metaEngine);
@@ -471,8 +471,8 @@ namespace VALRELIO.Auth.Core.MetaConfig
                 #region Evaluater
                 switch (extkeey.ToLower())
                 {
-                    case "BizDimension":
-                        if (extkeey.Equals("VALRELIO.Runtime.Metadata.NameDim"))
+                    case "bizdimension":
+                        if (ext.Value.Equals("VALRELIO.Runtime.Metadata.NameDim"))
                         {
                             MetaConfigInfo initcfgInfo = metacfgdict[InitExtDataValueStr];
                             initcfgInfo.NamePropertyName = pinfo.Name;

@@ -104,6 +104,7 @@ namespace VALRELIO.Auth.Core.RuntimeService
 			{
 				IsLeafPropertyName = isLeafPropertyName;
 			}
+			_mapperExpr = null;
 			return GetAuthResList(list, mapExpr);
 		}
 		internal List<AuthResEntity> GetAuthResList(IList list)
