@@ -137,7 +137,7 @@ namespace VALRELIO.Auth.Entity
                        soureceObj= sourceEntity.GetType().GetProperty(obj).GetValue(sourceEntity, null);
                     }
                  //AuthResEntity不继承直接类型赋值   
-                    if(tEntity.GetType().GetProperty(propertyNames[obj].ToString()).PropertyType.IsAssignableFrom(sourceEntity.GetType().GetProperty(obj).PropertyType)||tEntity.GetType().GetProperty(propertyNames[obj].ToString()).PropertyType==sourceEntity.GetType().GetProperty(obj).PropertyType)
+                    if(tEntity.GetType().GetProperty(propertyNames[obj].ToString()).PropertyType.IsAssignableFrom(sourceEntity.GetType().GetProperty(obj).PropertyType))
                     {
                         tEntity.GetType().GetProperty(propertyNames[obj].ToString()).SetValue(tEntity, soureceObj, null);
                     }

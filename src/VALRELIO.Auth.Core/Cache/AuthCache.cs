@@ -174,14 +174,6 @@ namespace VALRELIO.Auth.Core.Cache
 			Dictionary<string, Dictionary<string, FunctionInfo>> idict = new Dictionary<string, Dictionary<string, FunctionInfo>>();
             Dictionary<string, FunctionInfo> infos = null;
 			string functionIdCacheKey = '#' + _dataSourceName + '|' + AuthCacheType.FunctionCache;
-			if (!authcache.Contains(cachekey))
-			{
-				dict = new Dictionary<string, Dictionary<string, FunctionInfo>>();
-			}
-			if (!authcache.Contains(functionIdCacheKey))
-			{
-				idict = new Dictionary<string, Dictionary<string, FunctionInfo>>();
-			}
 			lock (functionLock)
 			{
                 if (infos == null)
